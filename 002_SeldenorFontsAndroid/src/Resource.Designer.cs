@@ -1,0 +1,24 @@
+#pragma warning disable 1591
+
+namespace Seldenor.Fonts.Android {
+  [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.0.0.73")]
+  public class Resource {
+
+    static Resource() {
+      global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+    }
+
+    public Resource() {
+    }
+
+    public class Attribute {
+
+      static Attribute() {
+        global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+      }
+
+      private Attribute() {
+      }
+    }
+  }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LeistungApp.Adapters;
+using Mindscape.Raygun4Net;
+using Mindscape.Raygun4Net.Messages;
+using Plugin.CurrentActivity;
+using Xamarin.Forms.Internals;
+
+namespace LeistungApp.Raygun
+{
+    /// <summary>
+    /// Keeps members from being stripped by the linker when they are only reached through the
+    /// adapter interfaces.
+    /// </summary>
+    [Preserve(AllMembers = true)]
+    public class RaygunExceptionReporterAdapter : IExceptionReporterAdapter,
+                                                  INetworkStatsAdapter
+    {
+        /// <summary>
+        /// Crash reporting API Key
+        /// </summary>
+        public const string ApiKey = "YOUR_RAYGUN_API_KEY";
+
+        public void SetUserInfo(string userId, string userFullName)
+        {
+            // Replaces any earlier user; later reports carry this identity until RemoveUserInfo
+            // clears it.
+            RaygunClient.Current.UserInfo = new RaygunIdentifierMessage(userId)
+            {
+                IsAnonymous = false,
+                FullName = userFullName
+            };
+        }
+
+        public void RemoveUserInfo() => RaygunClient.Current.UserInfo = null;
+
+        public void Log(Exception e, params string[] tags)
+        {
+            // Copied so the "nonfatal" tag never lands in the caller's params array; a null tags
+            // array throws before sending.
+            var tagList = tags.ToList();
+            tagList.Add("nonfatal");
+            RaygunClient.Current.SendInBackground(e, tagList);
+        }
+
+        public void Log(Exception e, IList<string> tags)
+        {
+            // This overload appends to the caller's list in place, so the caller sees "nonfatal"
+            // afterwards and a second call adds it again; a read-only list or array throws here.
+            tags.Add("nonfatal");
+            RaygunClient.Current.SendInBackground(e, tags);
+        }
+
+        public void LogNetworkCall(string name, long milliseconds)
+        {
+            RaygunClient.Current.SendPulseTimingEvent(RaygunPulseEventType.NetworkCall, name, milliseconds);
+        }
+
+        public void LogViewLoaded(string name, long milliseconds)
+        {
+            RaygunClient.Current.SendPulseTimingEvent(RaygunPulseEventType.ViewLoaded, name, milliseconds);
+        }
+    }
+}
