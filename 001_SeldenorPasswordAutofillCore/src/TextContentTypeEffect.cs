@@ -20,7 +20,7 @@ namespace Seldenor.PasswordAutofill.Core
         /// The effect is resolved by this group-qualified name, so platform effects must register
         /// under exactly this string.
         /// </summary>
-        public TextContentTypeEffect() : base("Seldenor.PasswordAutofill.TextContentTypeEffect")
+        public TextContentTypeEffect() : base("Seldenor.TextContentTypeEffect")
         {
         }
     }

@@ -331,7 +331,7 @@ namespace LeistungApp.Controllers
                         this.FillPersonalStandardLSTA(sqlite, personalItem, out iLSTA, out sLSTA_EH);
                     }
 
-                    personal.Vorgaenge.Add(new RapportDetailPersonalVorgang
+                    personal.Add(new RapportDetailPersonalVorgang
                     {
                         ID_VORGANG = detailVorgang.ID,
                         NK_CODE = detailVorgang.NK_CODE,
@@ -345,7 +345,7 @@ namespace LeistungApp.Controllers
 
                 foreach (var material in item.Details.MaterialList)
                 {
-                    material.Vorgaenge.Add(new RapportDetailMaterialVorgang
+                    material.Add(new RapportDetailMaterialVorgang
                     {
                         ID_VORGANG = detailVorgang.ID,
                         NK_CODE = detailVorgang.NK_CODE,
@@ -373,14 +373,14 @@ namespace LeistungApp.Controllers
             {
                 var personalVorgang = personal.Vorgaenge.FirstOrDefault(v => v.ID_VORGANG == rappVorgang.ID);
                 if (personalVorgang != null)
-                    personal.Vorgaenge.Remove(personalVorgang);
+                    personal.Remove(personalVorgang);
             }
 
             foreach (var material in item.Details.MaterialList)
             {
                 var materialVorgang = material.Vorgaenge.FirstOrDefault(v => v.ID_VORGANG == rappVorgang.ID);
                 if (materialVorgang != null)
-                    material.Vorgaenge.Remove(materialVorgang);
+                    material.Remove(materialVorgang);
             }
         }
 
@@ -411,7 +411,7 @@ namespace LeistungApp.Controllers
                         REG_VORG = vorgang.REG_VORG
                     };
 
-                    detailPersonal.Vorgaenge.Add(detailVorgang);
+                    detailPersonal.Add(detailVorgang);
                 }
 
                 item.Details.PersonalList.Add(detailPersonal);
@@ -435,7 +435,7 @@ namespace LeistungApp.Controllers
                         {
                             var lohnart = firstItem.Lohnarten[i];
 
-                            detailPersonalAbsenze.Lohnarten.Add(new RapportDetailPersonalAbsenzLohnart
+                            detailPersonalAbsenze.Add(new RapportDetailPersonalAbsenzLohnart
                             {
                                 LSTA = lohnart.LSTA,
                                 LSTA_BEZ = lohnart.LSTA_BEZ,
@@ -476,7 +476,7 @@ namespace LeistungApp.Controllers
                         REG_VORG = vorgang.REG_VORG
                     };
 
-                    detailMaterial.Vorgaenge.Add(detailVorgang);
+                    detailMaterial.Add(detailVorgang);
                 }
 
                 item.Details.MaterialList.Add(detailMaterial);
@@ -517,7 +517,7 @@ namespace LeistungApp.Controllers
             {
                 foreach (var personal in item.Details.PersonalAbsenzenList)
                 {
-                    personal.Lohnarten.Add(new RapportDetailPersonalAbsenzLohnart { LSTA = lohnart.LSTA, LSTA_BEZ = lohnart.LSTA_BEZ, LSTA_EH = lohnart.LSTA_EH, MENGE = 0 });
+                    personal.Add(new RapportDetailPersonalAbsenzLohnart { LSTA = lohnart.LSTA, LSTA_BEZ = lohnart.LSTA_BEZ, LSTA_EH = lohnart.LSTA_EH, MENGE = 0 });
                 }
             }
         }

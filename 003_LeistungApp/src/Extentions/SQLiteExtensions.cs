@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using SQLite;
 using Xamarin.Forms.Internals;
+using PreserveAttribute = Xamarin.Forms.Internals.PreserveAttribute;
 
 namespace LeistungApp.Extentions
 {

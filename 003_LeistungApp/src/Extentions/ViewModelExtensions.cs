@@ -2,7 +2,12 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
+using Page = Xamarin.Forms.Page;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using FlyoutPage = Xamarin.Forms.FlyoutPage;
 using QuareVio.Lib;
 
 namespace LeistungApp.Extentions

@@ -1,4 +1,3 @@
-using Essential.Helper;
 using Newtonsoft.Json;
 using SQLite;
 

@@ -211,7 +211,7 @@ namespace LeistungApp.Views
                 if (result.ValidRapports.Contains(rapport.Id))
                 {
                     rapport.ABGEGEBEN = true;
-                    AppManager.RapportManager.SaveRapport(rapport);
+                    AppManager.RapportManager.SaveRapport(rapport, false);
                     _rapporteList.Remove(rapport);
                 }
                 FilterRapporte(searchBarRapporte.Text);

@@ -2,6 +2,7 @@ using LeistungApp.Adapters;
 using LeistungApp.Controllers.API.JSON;
 
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -81,6 +82,28 @@ namespace LeistungApp.Controllers.API
                 response.EnsureSuccessStatusCode();
 
             // The content stream is disposed once deserialization finishes.
+            using (var stream = await response.Content.ReadAsStreamAsync())
+            {
+                return _jsonConverterService.Deserialize<T>(stream);
+            }
+        }
+
+        public async Task<T> PerformPostAsync<T>(Uri requestUri, HttpContent content,
+                                                 IDictionary<string, string> headers,
+                                                 HttpClientContentHandlerErrorDelegate errorHandler)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, requestUri);
+
+            if (headers != null)
+                foreach (var header in headers)
+                    request.Headers.Add(header.Key, header.Value);
+
+            request.Content = content;
+
+            var response = await _httpClient.SendAsync(request);
+            if (!response.IsSuccessStatusCode)
+                errorHandler?.Invoke(response);
+
             using (var stream = await response.Content.ReadAsStreamAsync())
             {
                 return _jsonConverterService.Deserialize<T>(stream);

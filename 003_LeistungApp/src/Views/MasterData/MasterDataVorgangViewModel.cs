@@ -1,7 +1,6 @@
 using LeistungApp.Controllers;
 using LeistungApp.Localization;
 using LeistungApp.Models;
-using LeistungApp.Views.ModalPopups;
 using QuareVio.Lib;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -43,9 +42,9 @@ namespace LeistungApp.Views.MasterData
             // The row's starting background colour goes to the converter as its parameter,
             // alongside REG_VORG.
             gridMain.SetBinding(VisualElement.BackgroundColorProperty, 
-                                "REG_VORG", 
+                                new Binding("REG_VORG", 
                                 converter: new RegVorgToBackgroundColorConverter(), 
-                                converterParameter: gridMain.BackgroundColor);            
+                                converterParameter: gridMain.BackgroundColor));            
 
             imageIsSelected = new Image
             {

@@ -1,4 +1,5 @@
 using LeistungApp.Controllers;
+using LeistungApp.Extentions;
 using LeistungApp.Localization;
 using LeistungApp.Models;
 using LeistungApp.Views.MasterData;
@@ -88,14 +89,14 @@ namespace LeistungApp.Views.RapportEdit
 			rowGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(60, GridUnitType.Absolute) });
 			rowGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30, GridUnitType.Absolute) });
 
-			rowGrid.BackgroundColor = LayoutManager.MelmeLor;
+			rowGrid.BackgroundColor = LayoutManager.LightSeldenorBlue;
 
 			rowGrid.Children.Add(new Label { VerticalTextAlignment = TextAlignment.Center, Margin = new Thickness(6, 0, 0, 0), FontSize = fontsize }
-				.Apply(s => s.SetBinding(Label.TextProperty, new Binding("TEXT"))), 0, 0);
+				.Invoke(s => s.SetBinding(Label.TextProperty, new Binding("TEXT"))), 0, 0);
 			rowGrid.Children.Add(new Label { VerticalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.StartAndExpand, FontSize = fontsize }
-				.Apply(s => s.SetBinding(Label.TextProperty, new Binding("EINH"))), 1, 0);
+				.Invoke(s => s.SetBinding(Label.TextProperty, new Binding("EINH"))), 1, 0);
 			rowGrid.Children.Add(new Label { VerticalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.EndAndExpand, FontSize = fontsize }
-				.Apply(s => s.SetBinding(Label.TextProperty, new Binding("MENGE_TOTAL"))), 2, 0);
+				.Invoke(s => s.SetBinding(Label.TextProperty, new Binding("MENGE_TOTAL"))), 2, 0);
 
 			// The delete button is only added while the report is not submitted. The check runs
 			// once, when the cell is built, so a report submitted later keeps any buttons already
@@ -155,7 +156,7 @@ namespace LeistungApp.Views.RapportEdit
 						VerticalTextAlignment = TextAlignment.Center,
 						Margin = new Thickness(6, 0, 0, 0)
 					}
-				.Apply(s => s.SetBinding(Label.TextProperty, new Binding("NK_CODE"))), 0, 0);
+				.Invoke(s => s.SetBinding(Label.TextProperty, new Binding("NK_CODE"))), 0, 0);
 			rowGrid.Children.Add(
 					new Label
 					{
@@ -163,7 +164,7 @@ namespace LeistungApp.Views.RapportEdit
 						FontSize = fontsize,
 						VerticalTextAlignment = TextAlignment.Center,
 					}
-				.Apply(s => s.SetBinding(Label.TextProperty, new Binding("NK_TEXT"))), 1, 0);
+				.Invoke(s => s.SetBinding(Label.TextProperty, new Binding("NK_TEXT"))), 1, 0);
 			rowGrid.Children.Add(
 					new Entry
 					{
@@ -173,8 +174,8 @@ namespace LeistungApp.Views.RapportEdit
 						FontSize = fontsize,
 						Keyboard = Keyboard.Numeric				
 					}
-				.Apply(s => s.SetBinding(Entry.TextProperty, new Binding("MENGE", converter: new DoubleConverter())))
-			.Apply(s =>
+				.Invoke(s => s.SetBinding(Entry.TextProperty, new Binding("MENGE", converter: new DoubleConverter())))
+			.Invoke(s =>
 			{
 				// Quantities stay editable unless the report is submitted; the check runs only
 				// when the cell is built.

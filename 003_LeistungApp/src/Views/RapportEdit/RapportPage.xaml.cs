@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LeistungApp.Views.RapportEdit
 {
-	[XamlFilePath("Views/RapportEdit/RapportPage.xaml")]
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RapportPage: TabbedPage
 	{

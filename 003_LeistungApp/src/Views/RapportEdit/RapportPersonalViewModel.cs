@@ -143,7 +143,7 @@ namespace LeistungApp.Views.RapportEdit
             if (BindingContext is RapportDetailPersonal personal)
             {
                 var editorPage = new TimeRecordingEditorPage(Rapport, personal);
-                ((ViewModelBase)editorPage.BindingContext).PushModalPage(editorPage, iOSPresentationStyle: UIModalPresentationStyle.FullScreen);
+                ((ViewModelBase)editorPage.BindingContext).PushModalPage(editorPage, presentationStyle: UIModalPresentationStyle.FullScreen);
             }
         }
     }

@@ -7,7 +7,6 @@ using Acr.UserDialogs;
 using LeistungApp.Models;
 using LeistungApp.Controllers;
 using LeistungApp.Localization;
-using LeistungApp.ViewModels;
 using LeistungApp.Adapters;
 using LeistungApp.Views.MasterData;
 using QuareVio.Lib;

@@ -46,7 +46,7 @@ namespace LeistungApp.Views.RapportEdit
         public void OnAddLohnart()
         {
 
-            this.Navigation.PushAsync(new MasterData.MasterDataLohnartenPage(true));
+            this.Navigation.PushAsync(new MasterData.MasterDataLohnartenPage(true, null));
         }
     }
 }

@@ -6,8 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [Xamarin.Forms.Internals.Preserve(AllMembers = true)]
     public partial class TimeRecordingEditorPage : BaseContentPage
     {
         public TimeRecordingEditorPage()

@@ -19,6 +19,15 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
         {
             InitializeComponent();
 
+            // The rows are built in code; .3 finds this page's resources only in the application's.
+            foreach (var key in Resources.Keys)
+                Application.Current.Resources[key] = Resources[key];
+            collectionView.ItemTemplate = new TimeRecordingItemTemplateSelector
+            {
+                Default = new DataTemplate(CreateTimeRecordingItemView),
+                Foreign = new DataTemplate(LoadTimeRecordingItemTemplate),
+            };
+
             // BindingContext is set by InitializeComponent, so Prepare must follow it.
             ViewModel?.Prepare(report, employee);
         }

@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace LeistungApp.Adapters
+{
+    public interface ILocaleAdapter
+    {
+        CultureInfo CurrentCultureInfo { get; }
+    }
+}

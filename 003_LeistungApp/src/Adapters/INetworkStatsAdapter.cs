@@ -1,0 +1,7 @@
+namespace LeistungApp.Adapters
+{
+    public interface INetworkStatsAdapter
+    {
+        void LogNetworkCall(string name, long milliseconds);
+    }
+}

@@ -1,0 +1,8 @@
+namespace LeistungApp.Models.Device
+{
+    public enum OSType
+    {
+        Android,
+        iOS
+    }
+}

@@ -1,0 +1,9 @@
+namespace LeistungApp.Views.RapportEdit.TimeRecording
+{
+    public enum TimeRecordingStatus
+    {
+        Stopped,
+        Started,
+        Paused
+    }
+}
