@@ -12,6 +12,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using ImageSource = Xamarin.Forms.ImageSource;
+using TextChangedEventArgs = Android.Text.TextChangedEventArgs;
 
 namespace Seldenor.FormsKit.Android
 {

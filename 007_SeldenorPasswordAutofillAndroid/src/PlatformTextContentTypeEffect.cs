@@ -34,7 +34,7 @@ namespace Seldenor.PasswordAutofill.Android
                 {
                     default:
                         break;
-                    case TextContentType.PlainText:
+                    case TextContentType.None:
                         // Null clears any hints, so a reused field drops a previous username or
                         // password hint.
                         editText.SetAutofillHints((string[]?)null);

@@ -54,11 +54,13 @@ namespace LeistungApp.Droid
 
 			SeldenorIoC.Container.Register<Xamarin.Essentials.Interfaces.IDeviceInfo, Xamarin.Essentials.Implementation.DeviceInfoImplementation>(SimpleInjector.Lifestyle.Singleton);
 			SeldenorIoC.Container.Register<Xamarin.Essentials.Interfaces.IAppInfo, Xamarin.Essentials.Implementation.AppInfoImplementation>(SimpleInjector.Lifestyle.Singleton);
+			SeldenorIoC.Container.Register<Seldenor.PasswordAutofill.Core.IPasswordAutofillAdapter>(() => new Seldenor.PasswordAutofill.Android.PasswordAutofillAdapter(), SimpleInjector.Lifestyle.Singleton);
 
 			#endregion
 
 			// Called only after all platform registrations, so the shared setup can resolve them.
 			SeldenorIoC.Init();
+			UserDialogs.Instance = SeldenorIoC.Container.GetInstance<IUserDialogs>();
         }
 	}
 }

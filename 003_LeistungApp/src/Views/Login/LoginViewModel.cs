@@ -255,6 +255,7 @@ namespace LeistungApp.Views.Login
 
             if(_userAuthService.IsAuthenticated)
             {
+                SeldenorIoC.Container.GetInstance<Seldenor.PasswordAutofill.Core.IPasswordAutofillAdapter>().Commit();
                 var mainPage = new MainPage();
                 this.SetRootPage(mainPage, false);
 
