@@ -1,0 +1,21 @@
+using Xunit;
+
+namespace LeistungApp.Tests
+{
+    [Collection("device")]
+    public class StartTests
+    {
+        readonly Device _device;
+
+        public StartTests(Device device) => _device = device;
+
+        [Fact]
+        public void Job01_StartShowsLoginPage()
+        {
+            var screen = _device.Screen();
+
+            Assert.Contains("== Login ==", screen);
+            Assert.Contains("LOGIN (disabled)", screen);
+        }
+    }
+}
