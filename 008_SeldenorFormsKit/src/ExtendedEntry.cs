@@ -36,6 +36,23 @@ namespace Seldenor.FormsKit
         public event EventHandler ForceUnfocusRequested;
 
         /// <summary>
+        /// The renderer takes the keyboard's Next/Done from the platform and raises Completed: Next moves on
+        /// to the following field of the page, else the keyboard closes.
+        /// </summary>
+        public ExtendedEntry()
+        {
+            Completed += (sender, e) =>
+            {
+                var tabIndex = TabIndex;
+                if (ReturnKeyType != ReturnKeyTypes.Next
+                    || !(this.FindNextElement(true, this.GetTabIndexesOnParentPage(out _), ref tabIndex) is VisualElement next && next.Focus()))
+                {
+                    ForceUnfocusRequested?.Invoke(this, EventArgs.Empty);
+                }
+            };
+        }
+
+        /// <summary>
         /// Colour of the button icon.
         /// </summary>
         public Color TintColor { get; set; }

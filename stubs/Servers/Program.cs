@@ -104,9 +104,13 @@ app.MapPost("/authentication/PWResetRequest", async (HttpRequest request) =>
     return Json(new { result = $"Eine E-Mail zum Zurücksetzen wurde an {user["email"]} gesendet.", isSuccess = true });
 });
 
-app.MapGet("/workspace/{kundenNr}/{guid}/Licenseinfos", (string kundenNr, string guid) =>
+// The check of a saved login (UserAuthService) sends no guid (`{kundenNr}//Licenseinfos`): the customer number then names the user.
+app.MapGet("/workspace/{kundenNr}/{**rest}", (string kundenNr, string rest) =>
 {
-    var user = users.FirstOrDefault(u => u["adrnr"].ToString() == kundenNr && u["guid"].AsArray().Any(g => (string)g == guid));
+    if (!rest.EndsWith("/Licenseinfos"))
+        return Error(404, "Unbekannter Pfad.");
+    var guid = rest.Substring(0, rest.Length - "/Licenseinfos".Length);
+    var user = users.FirstOrDefault(u => u["adrnr"].ToString() == kundenNr && (guid == "" || u["guid"].AsArray().Any(g => (string)g == guid)));
     if (user == null)
         return Json(new { data = (object)null, result = "Kunde oder Benutzer unbekannt.", isSuccess = false }, 404);
     // This licence server holds no app licences: the user is known and licensed for no app, so the app refuses the login.

@@ -70,10 +70,12 @@ namespace Xamarin.Forms.Platform.Android
             if (oldElement != null)
             {
                 oldElement.PropertyChanged -= ElementPropertyChanged;
+                oldElement.FocusChangeRequested -= ElementFocusChangeRequested;
             }
 
             Element = (TElement)element;
             Element.PropertyChanged += ElementPropertyChanged;
+            Element.FocusChangeRequested += ElementFocusChangeRequested;
             OnElementChanged(new ElementChangedEventArgs<TElement>(oldElement, Element));
 
             // Attaches the element's effects through RegisterEffect, now that the control exists.
@@ -90,6 +92,19 @@ namespace Xamarin.Forms.Platform.Android
 
         void ElementPropertyChanged(object sender, PropertyChangedEventArgs e) => OnElementPropertyChanged(sender, e);
 
+        // The element's Focus() and Unfocus() act on the native view.
+        void ElementFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            if (e.Focus)
+            {
+                e.Result = NativeView.RequestFocus();
+            }
+            else
+            {
+                NativeView.ClearFocus();
+            }
+        }
+
         void IEffectControlProvider.RegisterEffect(Effect effect)
         {
             if (effect is PlatformEffect platformEffect)
@@ -104,6 +119,7 @@ namespace Xamarin.Forms.Platform.Android
             if (disposing && Element != null)
             {
                 Element.PropertyChanged -= ElementPropertyChanged;
+                Element.FocusChangeRequested -= ElementFocusChangeRequested;
                 ((IElementController)Element).EffectControlProvider = null;
                 Platform.Forget(Element);
             }

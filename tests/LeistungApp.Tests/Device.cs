@@ -44,9 +44,13 @@ namespace LeistungApp.Tests
 
             new Thread(() => { foreach (var step in _main.GetConsumingEnumerable()) step(); }) { IsBackground = true }.Start();
             _host = Do(HostDevice.Start);
+            StartScreen = Screen();
         }
 
         public string Home { get; }
+
+        /// <summary>The screen right after the start, before any test acts.</summary>
+        public string StartScreen { get; }
 
         /// <summary>Runs a step on the app's main thread and returns its result.</summary>
         public T Do<T>(Func<T> step)

@@ -12,7 +12,7 @@ namespace LeistungApp.Tests
         [Fact]
         public void Job01_StartShowsLoginPage()
         {
-            var screen = _device.Screen();
+            var screen = _device.StartScreen;
 
             Assert.Contains("== Login ==", screen);
             Assert.Contains("LOGIN (disabled)", screen);
