@@ -22,7 +22,7 @@ namespace AndroidHost
 {
     public class HostDevice
     {
-        public const string Usage = "commands: tap N [icon], type N text, done N, toggle N, pick N value, hold N, back, answer text, wait S, quit";
+        public const string Usage = "commands: tap N [icon], type N text, done N, toggle N, pick N value, hold N, back, answer text, home, open, wait S, quit";
 
         // How long the main thread must stay without messages before a command counts as done.
         const int SettleMillis = 500;
@@ -46,9 +46,15 @@ namespace AndroidHost
         // The context actions of a held row, shown until the next command.
         List<MenuItem> _actions;
         bool _printed;
+        readonly Android.App.Instrumentation _instrumentation;
+        readonly Android.App.Activity _activity;
+        // Home was pressed: the activity is stopped until "open".
+        bool _background;
 
-        HostDevice()
+        HostDevice(Android.App.Instrumentation instrumentation, Android.App.Activity activity)
         {
+            _instrumentation = instrumentation;
+            _activity = activity;
         }
 
         /// <summary>
@@ -79,9 +85,10 @@ namespace AndroidHost
             instrumentation.CallApplicationOnCreate(application);
 
             var launcher = head.GetTypes().Single(t => t.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
-            instrumentation.CallActivityOnCreate((Android.App.Activity)Activator.CreateInstance(launcher), null);
+            var activity = (Android.App.Activity)Activator.CreateInstance(launcher);
+            instrumentation.CallActivityOnCreate(activity, null);
 
-            var device = new HostDevice();
+            var device = new HostDevice(instrumentation, activity);
             device.Pump(TimeSpan.Zero);
             return device;
         }
@@ -111,7 +118,13 @@ namespace AndroidHost
         public string Screen()
         {
             _spots.Clear();
+            _printed = true;
             var screen = new StringBuilder();
+            if (_background)
+            {
+                return screen.AppendLine("== Home screen: the app is in the background (open brings it back) ==").ToString();
+            }
+
             foreach (var layer in Layers())
             {
                 ShowPage(screen, layer);
@@ -132,7 +145,6 @@ namespace AndroidHost
                 screen.AppendLine("-- dialog --").AppendLine(dialog.TrimEnd());
             }
 
-            _printed = true;
             return screen.ToString();
         }
 
@@ -433,6 +445,21 @@ namespace AndroidHost
 
             switch (parts[0])
             {
+                case "home" when !_background:
+                    // Android pauses and stops the activity that leaves the screen.
+                    _instrumentation.CallActivityOnPause(_activity);
+                    _instrumentation.CallActivityOnStop(_activity);
+                    _background = true;
+                    return null;
+                case "open" when _background:
+                    _background = false;
+                    _instrumentation.CallActivityOnRestart(_activity);
+                    _instrumentation.CallActivityOnResume(_activity);
+                    return null;
+                case "open":
+                    return "? the app is already open";
+                case var command when _background && command != "wait":
+                    return "? the app is in the background (open brings it back)";
                 case "back":
                     return held != null ? null : Back();
                 case "answer":

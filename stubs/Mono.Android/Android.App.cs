@@ -51,6 +51,22 @@ namespace Android.App
         {
             Application.DispatchActivityCreated(this, savedInstanceState);
         }
+
+        protected internal virtual void OnPause()
+        {
+        }
+
+        protected internal virtual void OnStop()
+        {
+        }
+
+        protected internal virtual void OnRestart()
+        {
+        }
+
+        protected internal virtual void OnResume()
+        {
+        }
     }
 
     /// <summary>Android's own calls into the application and its activities.</summary>
@@ -59,6 +75,14 @@ namespace Android.App
         public void CallApplicationOnCreate(Application app) => app.OnCreate();
 
         public void CallActivityOnCreate(Activity activity, Bundle? icicle) => activity.OnCreate(icicle);
+
+        public void CallActivityOnPause(Activity activity) => activity.OnPause();
+
+        public void CallActivityOnStop(Activity activity) => activity.OnStop();
+
+        public void CallActivityOnRestart(Activity activity) => activity.OnRestart();
+
+        public void CallActivityOnResume(Activity activity) => activity.OnResume();
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: LoadApplication makes the app the
-// current one and starts it, and shows the pages' DisplayAlert as Android alert dialogs.
+// current one and starts it, sends Sleep when the activity stops and Resume when it is restarted, and shows
+// the pages' DisplayAlert as Android alert dialogs.
 using Android.App;
 using Xamarin.Forms.Internals;
 
@@ -12,6 +13,18 @@ namespace Xamarin.Forms.Platform.Android
             Xamarin.Forms.Application.Current = application;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, arguments) => ShowAlert(arguments));
             application.SendStart();
+        }
+
+        protected override void OnStop()
+        {
+            base.OnStop();
+            Xamarin.Forms.Application.Current?.SendSleep();
+        }
+
+        protected override void OnRestart()
+        {
+            base.OnRestart();
+            Xamarin.Forms.Application.Current?.SendResume();
         }
 
         void ShowAlert(AlertArguments arguments)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -71,6 +72,23 @@ namespace LeistungApp.Tests
 
         public string Screen() => Do(() => _host.Screen());
 
+        /// <summary>
+        /// Runs the line, then waits as a user does until the screen shows what <paramref name="done"/> looks
+        /// for; by default until the app no longer shows it is working (a loading dialog, or a busy
+        /// indicator while no dialog asks something). At most a minute.
+        /// </summary>
+        public string RunUntil(string line, Func<string, bool> done = null)
+        {
+            done ??= s => !s.Contains("(...) ") && (!s.Contains("[busy]") || s.Contains("-- dialog --"));
+            var screen = Run(line);
+            for (var clock = Stopwatch.StartNew(); !done(screen) && clock.Elapsed < TimeSpan.FromMinutes(1);)
+            {
+                screen = Run("wait 0.1");
+            }
+
+            return screen;
+        }
+
         /// <summary>Runs each line in turn; returns the last screen.</summary>
         public string Run(params string[] lines) => lines.Aggregate("", (_, line) => Run(line));
 
@@ -109,7 +127,7 @@ namespace LeistungApp.Tests
                 ViewModelExtensions.SetRootPage(null, mainPage, false);
                 mainPage.RefreshMasterDataOnStartUp(needsToLoadMasterData);
             });
-            return Run("wait 3");
+            return RunUntil("wait 0.1");
         }
 
         static int FreePort()

@@ -32,7 +32,7 @@ namespace LeistungApp.Tests
         string Login(string user, string password)
         {
             _device.Run("type 2 " + user, "type 3 " + password);
-            return _device.Run("tap 6", "wait 1");
+            return _device.RunUntil("tap 6");
         }
 
         [Fact]
@@ -60,7 +60,7 @@ namespace LeistungApp.Tests
             FreshLoginPage();
 
             var choice = Login("skeller", "Holzbau77");
-            var screen = _device.Run("answer KELLER THUN", "wait 1");
+            var screen = _device.RunUntil("answer KELLER THUN");
             _device.Run("answer OK");
 
             Assert.Contains("Domain wählen", choice);
@@ -75,7 +75,7 @@ namespace LeistungApp.Tests
 
             var tooShort = _device.Run("type 2 hm", "type 3 geheim");
             _device.Run("type 2 hmeier", "type 3 falsch");
-            var screen = _device.Run("tap 6", "wait 1");
+            var screen = _device.RunUntil("tap 6");
             _device.Run("answer OK");
 
             Assert.Contains("LOGIN (disabled)", tooShort);
@@ -88,9 +88,11 @@ namespace LeistungApp.Tests
             FreshLoginPage();
 
             var tooShort = _device.Run("tap 7", "type 2 hme");
-            var success = _device.Run("type 2 hmeier", "tap 3", "wait 1");
+            _device.Run("type 2 hmeier");
+            var success = _device.RunUntil("tap 3");
             _device.Run("answer OK");
-            var failure = _device.Run("type 2 niemand@example.invalid", "tap 3", "wait 1");
+            _device.Run("type 2 niemand@example.invalid");
+            var failure = _device.RunUntil("tap 3");
             _device.Run("answer OK");
             var back = _device.Run("back");
 
@@ -100,20 +102,19 @@ namespace LeistungApp.Tests
             Assert.Contains("== Login ==", back);
         }
 
-        /// <summary>The app goes to the background and comes back; a day later the check of the saved login is due again.</summary>
+        /// <summary>
+        /// The user leaves the app with Home and opens it again; a day later the check of the saved login is
+        /// due again and ends in a message.
+        /// </summary>
         string Resume(bool aDayLater = true)
         {
-            _device.Do(() =>
+            if (aDayLater)
             {
-                if (aDayLater)
-                {
-                    Device.Get<ISettingsAdapter>().LastCredentialsCheckUtc = DateTime.UtcNow.AddHours(-25);
-                }
+                _device.Do(() => Device.Get<ISettingsAdapter>().LastCredentialsCheckUtc = DateTime.UtcNow.AddHours(-25));
+            }
 
-                Application.Current.SendSleep();
-                Application.Current.SendResume();
-            });
-            return _device.Run("wait 2");
+            Assert.Contains("in the background", _device.Run("home"));
+            return _device.RunUntil("open", s => !aDayLater || s.Contains("-- dialog --") && !s.Contains("(...) "));
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace LeistungApp.Tests
 
             var screen = Menu("Einstellungen");
             Assert.Contains("01.01.2000 00:00:00", screen);
-            screen = _device.Run("tap " + Device.Number(screen, "Stammdaten aktualisieren"));
+            screen = _device.RunUntil("tap " + Device.Number(screen, "Stammdaten aktualisieren"));
 
             var refreshed = _device.Do(() => settings.LastMasterDataRefresh);
             Assert.NotEqual("01.01.2000 00:00:00", refreshed);
@@ -150,7 +150,7 @@ namespace LeistungApp.Tests
 
                 _device.Run("back", "back");
                 screen = Menu("Einstellungen");
-                _device.Run("tap " + Device.Number(screen, "Stammdaten aktualisieren"));
+                _device.RunUntil("tap " + Device.Number(screen, "Stammdaten aktualisieren"));
                 Assert.Equal(!before, Stored());
             }
             finally

@@ -70,11 +70,17 @@ namespace LeistungApp.Tests
             return before;
         });
 
-        /// <summary>Runs a test on a fresh main menu with these favourites, then puts the favourites back and deletes the reports made.</summary>
-        void With(string[] favourites, Action test)
+        /// <summary>
+        /// Runs a test on a fresh main menu with these favourites (and time recording off if asked), then puts
+        /// the favourites and time recording back and deletes the reports made.
+        /// </summary>
+        void With(string[] favourites, Action test, bool timeRecording = true)
         {
             _device.LoginBehindLicence();
             var before = Favourites(favourites);
+            var settings = Device.Get<ISettingsAdapter>();
+            var timeRecordingBefore = _device.Do(() => settings.IsTimeReporingAvailable);
+            _device.Do(() => settings.IsTimeReporingAvailable &= timeRecording);
             var known = _device.Do(() => AppManager.RapportManager.GetRapports(RapportsType.Undefined).Select(r => r.Id).ToList());
             try
             {
@@ -85,6 +91,7 @@ namespace LeistungApp.Tests
                 Favourites(before);
                 _device.Do(() =>
                 {
+                    settings.IsTimeReporingAvailable = timeRecordingBefore;
                     foreach (var rapport in AppManager.RapportManager.GetRapports(RapportsType.Undefined).Where(r => !known.Contains(r.Id)))
                     {
                         AppManager.RapportManager.DeleteRapport(rapport);
@@ -141,7 +148,7 @@ namespace LeistungApp.Tests
         [Fact]
         public void Job10_ProjectTabChoosesProjectAndDateAndEditsActivities()
         {
-            With(new string[0], () =>
+            With(new[] { "P1001", "MZement CEM II 25 kg" }, () =>
             {
                 var daysBack = _device.Do(() => Device.Get<ISettingsAdapter>().AllowReporingDaysBack);
                 var id = NewReport();
@@ -167,67 +174,67 @@ namespace LeistungApp.Tests
                 screen = Type(screen, "Fundament Ost", "[editor]");
                 screen = _device.Run("back");
 
+                // Hours and material on both activities, then Mauerwerk goes: its entries and their share of the totals go too.
+                screen = Tap(screen, "[tab] Personal");
+                screen = Type(screen, "3.5", "Müller Peter", "Baustelleneinrichtung", "[entry]");
+                screen = Type(screen, "2.25", "Müller Peter", "Mauerwerk", "[entry]");
+                screen = Tap(screen, "[tab] Material");
+                screen = Type(screen, "3", "Zement CEM II 25 kg", "Baustelleneinrichtung", "[entry]");
+                screen = Type(screen, "2.5", "Zement CEM II 25 kg", "Mauerwerk", "[entry]");
+                screen = Tap(screen, "[tab] Projekt");
                 screen = _device.Run("hold " + At(screen, "[row] 200 | Mauerwerk"));
                 screen = Tap(screen, "[action] Löschen");
                 Assert.DoesNotContain("Mauerwerk", screen);
+                Assert.Contains($"[tap] {3.5:F2}", Line(Tap(screen, "[tab] Personal"), "Müller Peter", "[tap]"));
+                Assert.Contains("[group] Zement CEM II 25 kg | Sack | 3", Tap(_device.Screen(), "[tab] Material"));
                 _device.Run("back");
 
                 var stored = Stored(id);
                 Assert.Equal((24003L, DateTime.Today.AddDays(-1)), (stored.AUFTR_NR, stored.DATUM.Date));
                 var vorgang = Assert.Single(stored.Details.Vorgaenge);
                 Assert.Equal(("100", "A", "R-17", "Fundament Ost"), (vorgang.NK_CODE, vorgang.KATEGORIE, vorgang.RCODE, vorgang.TEXT));
-            });
+                Assert.Equal((3.5, 3.0), (Assert.Single(stored.Details.PersonalList).MENGE_TOTAL, Assert.Single(stored.Details.MaterialList).MENGE_TOTAL));
+            }, timeRecording: false);
         }
 
         [Fact]
         public void Job11_StaffTabAddsEmployeesHoursTotalWageTypeAndDeletesAfterConfirming()
         {
-            var settings = Device.Get<ISettingsAdapter>();
-            var timeRecording = true;
-            try
+            // Without time recording the employee's total is the sum of the hours typed (job 15 has the other case).
+            With(new[] { "V100", "V200" }, () =>
             {
-                With(new[] { "V100", "V200" }, () =>
-                {
-                    // Without time recording the employee's total is the sum of the hours typed (job 15 has the other case).
-                    timeRecording = _device.Do(() => settings.IsTimeReporingAvailable);
-                    _device.Do(() => settings.IsTimeReporingAvailable = false);
-                    var id = NewReport();
-                    var screen = Tap(_device.Screen(), "[tab] Personal");
-                    screen = Tap(screen, "[tool] Neu");
-                    screen = Tap(screen, "Müller Peter");
-                    screen = Tap(screen, "Weber Luca");
-                    screen = _device.Run("back");
+                var id = NewReport();
+                var screen = Tap(_device.Screen(), "[tab] Personal");
+                screen = Tap(screen, "[tool] Neu");
+                screen = Tap(screen, "Müller Peter");
+                screen = Tap(screen, "Weber Luca");
+                screen = _device.Run("back");
 
-                    screen = Type(screen, "3.5", "Müller Peter", "Baustelleneinrichtung", "[entry]");
-                    screen = Type(screen, "2", "Müller Peter", "Mauerwerk", "[entry]");
-                    screen = Type(screen, "zwei", "Weber Luca", "Mauerwerk", "[entry]");
-                    Assert.Contains($"[tap] {5.5:F2}", Line(screen, "Müller Peter", "[tap]"));
-                    Assert.Contains($"[tap] {0:F2}", Line(screen, "Weber Luca", "[tap]"));
+                screen = Type(screen, "3.5", "Müller Peter", "Baustelleneinrichtung", "[entry]");
+                screen = Type(screen, "2", "Müller Peter", "Mauerwerk", "[entry]");
+                screen = Type(screen, "zwei", "Weber Luca", "Mauerwerk", "[entry]");
+                Assert.Contains($"[tap] {5.5:F2}", Line(screen, "Müller Peter", "[tap]"));
+                Assert.Contains($"[tap] {0:F2}", Line(screen, "Weber Luca", "[tap]"));
 
-                    screen = Tap(screen, "Müller Peter", "Mauerwerk", "[button] 100");
-                    Assert.Contains("== Lohnarten ==", screen);
-                    screen = Tap(screen, "[row] 110 | Überstunden");
-                    Assert.Contains("[button] 110", Line(screen, "Müller Peter", "Mauerwerk", "[button]"));
+                screen = Tap(screen, "Müller Peter", "Mauerwerk", "[button] 100");
+                Assert.Contains("== Lohnarten ==", screen);
+                screen = Tap(screen, "[row] 110 | Überstunden");
+                Assert.Contains("[button] 110", Line(screen, "Müller Peter", "Mauerwerk", "[button]"));
 
-                    screen = Tap(screen, "Weber Luca", "[button] X");
-                    Assert.Contains("Wollen Sie Weber Luca wirklich aus dem Rapport entfernen?", screen);
-                    screen = _device.Run("answer Abbrechen");
-                    Assert.Contains("Weber Luca", screen);
-                    screen = Tap(screen, "Weber Luca", "[button] X");
-                    Assert.DoesNotContain("Weber Luca", _device.Run("answer Entfernen"));
-                    _device.Run("back");
+                screen = Tap(screen, "Weber Luca", "[button] X");
+                Assert.Contains("Wollen Sie Weber Luca wirklich aus dem Rapport entfernen?", screen);
+                screen = _device.Run("answer Abbrechen");
+                Assert.Contains("Weber Luca", screen);
+                screen = Tap(screen, "Weber Luca", "[button] X");
+                Assert.DoesNotContain("Weber Luca", _device.Run("answer Entfernen"));
+                _device.Run("back");
 
-                    var details = Stored(id).Details;
-                    var personal = Assert.Single(details.PersonalList);
-                    Assert.Equal((1001, 5.5), (personal.INR, personal.MENGE_TOTAL));
-                    Assert.Equal(new[] { (3.5, 100), (2.0, 110) }, personal.Vorgaenge.Select(v => (v.MENGE, v.LSTA)));
-                    Assert.Equal(1001, Assert.Single(details.PersonalAbsenzenList).INR);
-                });
-            }
-            finally
-            {
-                _device.Do(() => settings.IsTimeReporingAvailable = timeRecording);
-            }
+                var details = Stored(id).Details;
+                var personal = Assert.Single(details.PersonalList);
+                Assert.Equal((1001, 5.5), (personal.INR, personal.MENGE_TOTAL));
+                Assert.Equal(new[] { (3.5, 100), (2.0, 110) }, personal.Vorgaenge.Select(v => (v.MENGE, v.LSTA)));
+                Assert.Equal(1001, Assert.Single(details.PersonalAbsenzenList).INR);
+            }, timeRecording: false);
         }
 
         [Fact]

@@ -103,7 +103,7 @@ namespace LeistungApp.Tests
             try
             {
                 Action("Abgeben");
-                _device.Run("wait 1");
+                _device.RunUntil("wait 0.1");
             }
             finally
             {
@@ -170,7 +170,7 @@ namespace LeistungApp.Tests
             ReportWithHours(2, "1.5");
             Action("Abgeben");
 
-            screen = Tap(Tap(_device.Run("wait 1"), "[menu]"), "[row] Tagesübersicht");
+            screen = Tap(Tap(_device.RunUntil("wait 0.1"), "[menu]"), "[row] Tagesübersicht");
             screen = Tap(_device.Run($"pick {Device.Number(screen, "[date]")} {DateTime.Today.AddDays(-2):yyyy-MM-dd}"), "Weber Luca");
             Assert.Contains("[row] 110 | 24001 | Neubau MFH Sonnenhalde, Zürich | h | 5.00", screen);
             Assert.Contains("[row] 200 | Ferien | h | 2.00", screen);
@@ -187,26 +187,25 @@ namespace LeistungApp.Tests
             _device.LoginBehindLicence();
             using var blocker = new SQLiteConnection(Device.Get<IAppStorageAdapter>().GetAppDataPath("LeistungApp.db3"));
             blocker.Execute("BEGIN EXCLUSIVE");
+            string screen;
             try
             {
-                var screen = Tap(Tap(_device.Screen(), "[menu]"), "[row] Abgegebene Rapporte");
+                screen = Tap(Tap(_device.Screen(), "[menu]"), "[row] Abgegebene Rapporte");
                 Assert.Contains("Fehler\nDatenbankfehler: database is locked", Tap(Tap(screen, "[menu]"), "[row] Rapporte"));
                 Assert.Single(_device.Screen().Split('\n'), l => l.Contains("Datenbankfehler"));
 
                 _device.Run("answer OK");
-                Assert.Null(_device.Do(() =>
-                {
-                    Device.Get<ISettingsAdapter>().LastCredentialsCheckUtc = DateTime.UtcNow;
-                    Xamarin.Forms.Application.Current.SendSleep();
-                    return AppManager.RapportManager.GetRapports(Views.MasterPage.RapportsType.Offene);
-                }));
-                Assert.DoesNotContain("-- dialog --", _device.Screen());
+                _device.Do(() => Device.Get<ISettingsAdapter>().LastCredentialsCheckUtc = DateTime.UtcNow);
+                _device.Run("home");
+                Assert.Null(_device.Do(() => AppManager.RapportManager.GetRapports(Views.MasterPage.RapportsType.Offene)));
             }
             finally
             {
                 blocker.Execute("ROLLBACK");
-                _device.Do(() => Xamarin.Forms.Application.Current.SendResume());
+                screen = _device.Run("open");
             }
+
+            Assert.DoesNotContain("-- dialog --", screen);
         }
     }
 }

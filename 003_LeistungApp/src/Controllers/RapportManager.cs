@@ -373,14 +373,20 @@ namespace LeistungApp.Controllers
             {
                 var personalVorgang = personal.Vorgaenge.FirstOrDefault(v => v.ID_VORGANG == rappVorgang.ID);
                 if (personalVorgang != null)
+                {
                     personal.Remove(personalVorgang);
+                    personal.CalculateMengeTotal();
+                }
             }
 
             foreach (var material in item.Details.MaterialList)
             {
                 var materialVorgang = material.Vorgaenge.FirstOrDefault(v => v.ID_VORGANG == rappVorgang.ID);
                 if (materialVorgang != null)
+                {
                     material.Remove(materialVorgang);
+                    material.CalculateMengeTotal();
+                }
             }
         }
 

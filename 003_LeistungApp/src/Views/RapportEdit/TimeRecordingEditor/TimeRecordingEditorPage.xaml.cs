@@ -19,7 +19,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
         {
             InitializeComponent();
 
-            // The rows are built in code; .3 finds this page's resources only in the application's.
+            // The rows are built in code; CreateTimeRecordingItemView finds this page's resources only in the application's.
             foreach (var key in Resources.Keys)
                 Application.Current.Resources[key] = Resources[key];
             collectionView.ItemTemplate = new TimeRecordingItemTemplateSelector
