@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using LeistungApp.Controllers;
 using LeistungApp.Controllers.Database;
 using LeistungApp.Controllers.TimeRecording;
@@ -67,7 +68,8 @@ namespace LeistungApp.Tests
                 screen = Tap(Tap(screen, "Lohnart", 1), "Überstunden");
                 Assert.Contains("110 Überstunden", screen);
 
-                screen = Tap(screen, "U+F144");
+                // The clock shows the running period from its next tick on, a second at most.
+                screen = _device.RunUntil("tap " + Device.Number(screen, "U+F144"), s => Regex.IsMatch(s, @"0 h 0 min \d+ s"));
                 Assert.Matches(@"0 h 0 min \d+ s", screen);
                 Assert.Contains("Seit " + _device.Do(() => Records(report)).Single().Start.Value.ToString("HH:mm"), screen);
 
