@@ -154,6 +154,8 @@ namespace Seldenor.FormsKit.Android
                         else if (ExtendedElement.Button == ExtendedEntry.ExtendedEntryButton.ShowPassword)
                         {
                             Element.IsPassword = !Element.IsPassword;
+                            // The glyph follows the new IsPassword state at once.
+                            UpdateButtonIcon();
 
                             // Moves the cursor to the end of the text after toggling password
                             // mode. An empty or null Text gives position 0.

@@ -292,7 +292,8 @@ namespace AndroidHost
                 case Button button:
                     return "[button] " + button.Text?.Trim() + Disabled(button.IsEnabled);
                 case Entry entry:
-                    var icon = DroidPlatform.GetRenderer(entry)?.View is Android.Widget.TextView field && field.GetCompoundDrawables()[2] != null ? " [icon]" : "";
+                    var drawable = (DroidPlatform.GetRenderer(entry)?.View as Android.Widget.TextView)?.GetCompoundDrawables()[2];
+                    var icon = drawable == null ? "" : (drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap.Glyph is string glyph ? $" [icon {Glyphs(glyph)}]" : " [icon]";
                     return (entry.IsPassword ? "[password] " : "[entry] ") + Value(entry.Text, entry.Placeholder, entry.IsPassword) + icon + Disabled(entry.IsEnabled);
                 case Editor editor:
                     return "[editor] " + Value(editor.Text, editor.Placeholder, false) + Disabled(editor.IsEnabled);

@@ -1,5 +1,5 @@
 // Stand-in for Android.Graphics and Android.Graphics.Drawables of Mono.Android: sizes only; the device
-// draws nothing.
+// draws nothing, a bitmap keeps the glyph it shows as text.
 namespace Android.Graphics
 {
     public class Rect : Java.Lang.Object
@@ -30,6 +30,9 @@ namespace Android.Graphics
 
         public int Width { get; }
         public int Height { get; }
+
+        /// <summary>The icon font glyph drawn into it, if any (the device has no pixels).</summary>
+        public string? Glyph { get; set; }
 
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height);
 
@@ -64,6 +67,9 @@ namespace Android.Graphics.Drawables
     {
         public BitmapDrawable(Bitmap bitmap) : base(bitmap.Width, bitmap.Height)
         {
+            Bitmap = bitmap;
         }
+
+        public Bitmap Bitmap { get; }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android.FontImageSourceHandler: the glyph's bitmap, sized as the
-// font size (dp) in px of the device. Nothing is drawn on this device, so it holds no pixels.
+// font size (dp) in px of the device. Nothing is drawn on this device, so it holds the glyph, not pixels.
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
@@ -12,7 +12,9 @@ namespace Xamarin.Forms.Platform.Android
         public Task<Bitmap> LoadImageAsync(ImageSource imagesource, Context context, CancellationToken cancelationToken = default)
         {
             var size = (int)System.Math.Ceiling(((FontImageSource)imagesource).Size * context.Resources.DisplayMetrics.Density);
-            return Task.FromResult(Bitmap.CreateBitmap(size, size, Bitmap.Config.Argb8888));
+            var bitmap = Bitmap.CreateBitmap(size, size, Bitmap.Config.Argb8888);
+            bitmap.Glyph = ((FontImageSource)imagesource).Glyph;
+            return Task.FromResult(bitmap);
         }
     }
 }

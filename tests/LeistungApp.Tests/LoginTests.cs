@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Android.Widget;
@@ -6,6 +7,7 @@ using LeistungApp.Adapters;
 using LeistungApp.Controllers.Database;
 using LeistungApp.Controllers.UserAuth;
 using LeistungApp.Extentions;
+using LeistungApp.Raygun;
 using LeistungApp.Views.Login;
 using Seldenor.FormsKit;
 using Seldenor.PasswordAutofill.Core;
@@ -178,7 +180,8 @@ namespace LeistungApp.Tests
             var log = Capture(() => _device.Do(() => Device.Get<IPasswordAutofillAdapter>().Commit()));
 
             Assert.Contains("2 [entry] (user@beispiel.ch)", cleared);
-            Assert.Contains("3 [entry] Meier2024 [icon]", shown);
+            // The glyph follows the new state: shown text offers "hide" (eye slashed).
+            Assert.Contains("3 [entry] Meier2024 [icon U+F070]", shown);
             Assert.True(nextFocused);
             Assert.False(_device.Do(() => password.IsFocused));
             Assert.True(_device.Do(() => Native(user).Background != null && Native(password).Background != null));
@@ -191,6 +194,7 @@ namespace LeistungApp.Tests
         public void Job22_ErrorReportsAndNetworkTimingsGoToTheLog()
         {
             _device.LoginBehindLicence();
+            var tags = new List<string> { "Job22 list" };
 
             var log = Capture(() =>
             {
@@ -198,11 +202,19 @@ namespace LeistungApp.Tests
                 _device.Run("answer OK");
                 _device.Do(() => Device.Get<IDatabaseService>().RunInContext(db => db.Execute("UPDATE KeineTabelle SET x = 1"), "Job22"));
                 _device.Run("answer OK");
-            }, "report [");
+                // The list overload leaves the caller's tags as they are, an array too.
+                var reporter = (RaygunExceptionReporterAdapter)Device.Get<IExceptionReporterAdapter>();
+                reporter.Log(new InvalidOperationException("Job22 list"), tags);
+                reporter.Log(new InvalidOperationException("Job22 list"), tags);
+                reporter.Log(new InvalidOperationException("Job22 array"), (IList<string>)new[] { "Job22 array" });
+            }, "report [Job22 array");
 
             Assert.Contains("I/Raygun: timing NetworkCall UserAuthService.Login:", log);
             Assert.Contains("E/Raygun: report [IDatabaseService, Job22, nonfatal]", log);
             Assert.Contains("no such table: KeineTabelle", log);
+            Assert.Equal(new[] { "Job22 list" }, tags);
+            Assert.DoesNotContain("nonfatal, nonfatal", log);
+            Assert.Contains("E/Raygun: report [Job22 array, nonfatal]", log);
         }
 
         /// <summary>What the app writes to the device log (stderr) during the steps, until the awaited text shows.</summary>

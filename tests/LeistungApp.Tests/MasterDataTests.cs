@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using LeistungApp.Adapters;
 using LeistungApp.Controllers;
+using LeistungApp.Controllers.Database;
 using LeistungApp.Models;
 using LeistungApp.Views.MasterPage;
 using Newtonsoft.Json.Linq;
@@ -87,6 +88,30 @@ namespace LeistungApp.Tests
             Assert.Equal(Sorted(Data("LEISTUNG_PERSONAL").Select(x => (object)x["INR"])), Sorted(_device.Do(() => manager.GetMasterDataPersonal()).Select(x => (object)x.INR)));
             Assert.Equal(Sorted(Data("LEISTUNG_MATERIAL").Select(x => (object)x["TEXT"])), Sorted(_device.Do(() => manager.GetMasterDataMaterial()).Select(x => x.TEXT)));
             Assert.Equal(favourites, Favourites());
+
+            // A refresh whose insert fails (a trigger refuses it) keeps the stored activities and favourites.
+            var database = Device.Get<IDatabaseService>();
+            _device.Do(() => database.RunInContext(db => db.Execute("CREATE TEMP TRIGGER Job06 BEFORE INSERT ON Vorgaenge BEGIN SELECT RAISE(ABORT, 'Job06'); END")));
+            try
+            {
+                Assert.Contains("Datenbankfehler: Job06", _device.RunUntil("tap " + Device.Number(screen, "Stammdaten aktualisieren")));
+                _device.Run("answer OK");
+            }
+            finally
+            {
+                _device.Do(() => database.RunInContext(db => db.Execute("DROP TRIGGER temp.Job06")));
+            }
+
+            Assert.Equal(Sorted(Data("LEISTUNG_VORGAENGE").Select(x => (object)x["NK_CODE"])), Sorted(_device.Do(() => manager.GetMasterDataVorgaenge()).Select(x => x.NK_CODE)));
+            Assert.Equal(favourites, Favourites());
+        }
+
+        [Fact]
+        public void ServerVersionDecidesTimeRecording()
+        {
+            Assert.True(new MySeldenorRestApiVersionResponse { VersionString = "22.0.0" }.IsTimeRecordingFeatureAvailable());
+            Assert.False(new MySeldenorRestApiVersionResponse { VersionString = "21.0.0" }.IsTimeRecordingFeatureAvailable());
+            Assert.False(new MySeldenorRestApiVersionResponse { VersionString = "unbekannt" }.IsTimeRecordingFeatureAvailable());
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using LeistungApp.Adapters;
 using LeistungApp.Controllers;
@@ -7,6 +8,7 @@ using LeistungApp.Messages;
 using LeistungApp.Models;
 using LeistungApp.Views.MasterPage;
 using Newtonsoft.Json;
+using QuareVio.Lib;
 using Xamarin.Forms;
 using Xunit;
 
@@ -235,6 +237,25 @@ namespace LeistungApp.Tests
                 Assert.Equal(new[] { (3.5, 100), (2.0, 110) }, personal.Vorgaenge.Select(v => (v.MENGE, v.LSTA)));
                 Assert.Equal(1001, Assert.Single(details.PersonalAbsenzenList).INR);
             }, timeRecording: false);
+        }
+
+        [Fact]
+        public void HoursReadBackUnderCommaDecimalCulture()
+        {
+            var german = CultureInfo.GetCultureInfo("de-DE");
+            var saved = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = german;
+            try
+            {
+                var converter = new DoubleConverter();
+                var shown = converter.Convert(1234.5, typeof(string), null, german);
+                Assert.Equal("1234.50", shown);
+                Assert.Equal(1234.5, converter.ConvertBack(shown, typeof(double), null, german));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
 
         [Fact]

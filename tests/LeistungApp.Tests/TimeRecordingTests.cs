@@ -172,7 +172,9 @@ namespace LeistungApp.Tests
                 Assert.Contains("Wollen Sie wirklich alle Einträge löschen?", Tap(screen, "[tool] Alle löschen"));
                 screen = _device.Run("answer Löschen");
 
-                Assert.Contains("Tippen Sie auf +, um einen Eintrag zu erfassen.", screen);
+                // Only the finished entry goes; the open one that followed it stays.
+                Assert.DoesNotContain("[tap] 06:00", screen);
+                Assert.Contains("[tap] 07:00", screen);
                 Assert.Empty(_device.Do(() => Service.GetFinishedEmployeeDetails(report, new RapportDetailPersonal { INR = 1003 })));
                 _device.Run("tap " + Device.Number(screen, "[tool] Schliessen"));
             }

@@ -118,10 +118,13 @@ namespace LeistungApp.Controllers
 
                 _databaseService.RunInContext((sqlite) =>
                 {
-                    // Delete and insert happen together in one context call, so the table is
-                    // replaced wholesale rather than merged.
-                    sqlite.DeleteAll<Vorgang>();
-                    sqlite.InsertAll(vorgaenge, true);
+                    // Delete and insert happen together in one transaction, so the table is
+                    // replaced wholesale rather than merged, and a failed insert keeps the old rows.
+                    sqlite.RunInTransaction(() =>
+                    {
+                        sqlite.DeleteAll<Vorgang>();
+                        sqlite.InsertAll(vorgaenge, true);
+                    });
                 }, nameof(RefreshProcessesAsync));
             }
         }
@@ -149,8 +152,11 @@ namespace LeistungApp.Controllers
 
                 _databaseService.RunInContext((sqlite) =>
                 {
-                    sqlite.DeleteAll<Lohnart>();
-                    sqlite.InsertAll(lohnarten, true);
+                    sqlite.RunInTransaction(() =>
+                    {
+                        sqlite.DeleteAll<Lohnart>();
+                        sqlite.InsertAll(lohnarten, true);
+                    });
                 }, nameof(RefreshWageTypesAsync));
             }
         }
@@ -177,8 +183,11 @@ namespace LeistungApp.Controllers
 
                 _databaseService.RunInContext((sqlite) =>
                 {
-                    sqlite.DeleteAll<Personal>();
-                    sqlite.InsertAll(personal, true);
+                    sqlite.RunInTransaction(() =>
+                    {
+                        sqlite.DeleteAll<Personal>();
+                        sqlite.InsertAll(personal, true);
+                    });
                 }, nameof(RefreshEmployeesAsync));
             }
         }
@@ -206,8 +215,11 @@ namespace LeistungApp.Controllers
 
                 _databaseService.RunInContext((sqlite) =>
                 {
-                    sqlite.DeleteAll<Material>();
-                    sqlite.InsertAll(material, true);
+                    sqlite.RunInTransaction(() =>
+                    {
+                        sqlite.DeleteAll<Material>();
+                        sqlite.InsertAll(material, true);
+                    });
                 }, nameof(RefreshMaterialsAsync));
             }
         }

@@ -37,9 +37,9 @@ namespace LeistungApp.Controllers
             return Task.Run(async () =>
             {
                 MySeldenorRestApiVersionResponse myResponse = null;
-                Uri uri = new Uri(seldenorWebserviceUri + "/webapi/version");
                 try
                 {
+                    Uri uri = new Uri(seldenorWebserviceUri + "/webapi/version");
                     // Any failure makes this return null instead of throwing, so callers must
                     // treat null as "version unknown".
                     myResponse = await _httpClientService.PerformGetAsync<MySeldenorRestApiVersionResponse>(uri, null, null, true);
@@ -63,9 +63,9 @@ namespace LeistungApp.Controllers
                 // so callers cannot tell a failure from real defaults.
                 Settings settings = new Settings();
 
-                var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_SETTINGS"));
                 try
                 {
+                    var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_SETTINGS"));
                     settings = await _httpClientService.PerformGetAsync<Settings>(uri, seldenorUsername, seldenorPassword, true);
                 }
                 catch (Exception ex)
@@ -84,10 +84,10 @@ namespace LeistungApp.Controllers
             return Task.Run(async () =>
             {
                 List<Projekt> items = new List<Projekt>();
-                var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_PROJEKTE"));
                 bool bShowErrorMsg = false;
                 try
                 {
+                    var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_PROJEKTE"));
                     items = await _httpClientService.PerformGetAsync<List<Projekt>>(uri, seldenorUsername, seldenorPassword, true);
                 }
                 catch (Exception ex)
@@ -122,9 +122,9 @@ namespace LeistungApp.Controllers
                 // An empty list is returned on failure, so callers cannot tell a failed load from
                 // a server that has no entries.
                 List<Lohnart> items = new List<Lohnart>();
-                var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_LOHNARTEN"));
                 try
                 {
+                    var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_LOHNARTEN"));
                     items = await _httpClientService.PerformGetAsync<List<Lohnart>>(uri, seldenorUsername, seldenorPassword, true);
                 }
                 catch (Exception ex)
@@ -143,9 +143,9 @@ namespace LeistungApp.Controllers
             return Task.Run(async () =>
             {
                 List<Vorgang> items = new List<Vorgang>();
-                var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_VORGAENGE"));
                 try
                 {
+                    var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_VORGAENGE"));
                     items = (await _httpClientService.PerformGetAsync<List<Vorgang>>(uri, seldenorUsername, seldenorPassword, true));
                 }
                 catch (Exception ex)
@@ -164,9 +164,9 @@ namespace LeistungApp.Controllers
             return Task.Run(async () =>
             {
                 List<Personal> items = new List<Personal>();
-                var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_PERSONAL"));
                 try
                 {
+                    var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_PERSONAL"));
                     items = await _httpClientService.PerformGetAsync<List<Personal>>(uri, seldenorUsername, seldenorPassword, true);
                 }
                 catch (Exception ex)
@@ -185,9 +185,9 @@ namespace LeistungApp.Controllers
             return Task.Run(async () =>
             {
                 List<Material> items = new List<Material>();
-                var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_MATERIAL"));
                 try
                 {
+                    var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_MATERIAL"));
                     items = await _httpClientService.PerformGetAsync<List<Material>>(uri, seldenorUsername, seldenorPassword, true);
                 }
                 catch (Exception ex)
@@ -204,12 +204,12 @@ namespace LeistungApp.Controllers
         {
             return Task.Run(async () =>
             {
-                var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_COMMIT_RAPPORTS"));
                 // The method never throws. A failure is reported as StatusCode 99 on the returned
                 // response, so callers must check the status code and not rely on exceptions.
                 SeldenorResponse_ImportLeistungRapports seldenorResponse = new SeldenorResponse_ImportLeistungRapports();
                 try
                 {
+                    var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_COMMIT_RAPPORTS"));
                     string sContent = JsonConvert.SerializeObject(rapports);
                     StringContent httpContent = new StringContent(sContent, System.Text.Encoding.UTF8, "application/json");
 

@@ -160,10 +160,10 @@ namespace LeistungApp.Views
                         {
                             if (oRapportPersonalAbsenzLohnart.MENGE != 0)
                             {
-                                // Absences are keyed by LSTA and unit only, so the same absence
-                                // type from several reports adds up to one row with no order. Its
-                                // description comes from LSTA_BEZ.
-                                ReportTagesuebersichtDetailData oDetailData = olDetailData.Find(x => ((x.LSTA == oRapportPersonalAbsenzLohnart.LSTA) && (x.LSTA_EH == oRapportPersonalAbsenzLohnart.LSTA_EH)));
+                                // Absences are keyed by LSTA and unit among the rows with no
+                                // order, so the same absence type from several reports adds up to
+                                // one such row. Its description comes from LSTA_BEZ.
+                                ReportTagesuebersichtDetailData oDetailData = olDetailData.Find(x => ((x.LSTA == oRapportPersonalAbsenzLohnart.LSTA) && (x.AUFTR_NR == null) && (x.LSTA_EH == oRapportPersonalAbsenzLohnart.LSTA_EH)));
                                 if (oDetailData == null)
                                 {
                                     oDetailData = new ReportTagesuebersichtDetailData();

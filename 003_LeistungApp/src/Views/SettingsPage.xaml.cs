@@ -34,8 +34,8 @@ namespace LeistungApp.Views
         }
 
         /// <summary>
-        /// async void because it is an event handler; if the refresh throws, the loading overlay is
-        /// never hidden.
+        /// async void because it is an event handler; a refresh that throws is caught here, so the
+        /// loading overlay is still hidden and the last timestamp stays.
         /// </summary>
         private async void OnRefreshMasterData(
             object sender,
@@ -48,8 +48,15 @@ namespace LeistungApp.Views
                 AppResources.StammdatenWerdenAktualisiert,
                 false);
             
-            await AppManager.MasterDataManager.RefreshMasterDataAsync();
-            RefreshLastMasterDataRefreshLabel();
+            try
+            {
+                await AppManager.MasterDataManager.RefreshMasterDataAsync();
+                RefreshLastMasterDataRefreshLabel();
+            }
+            catch (Exception)
+            {
+                // ignored: the label keeps the last successful refresh
+            }
 
             App.ShowLoading(false, "", false);
         }

@@ -46,10 +46,10 @@ namespace LeistungApp.Raygun
 
         public void Log(Exception e, IList<string> tags)
         {
-            // This overload appends to the caller's list in place, so the caller sees "nonfatal"
-            // afterwards and a second call adds it again; a read-only list or array throws here.
-            tags.Add("nonfatal");
-            RaygunClient.Current.SendInBackground(e, tags);
+            // Copied as in the overload above, so the caller's list, read-only or not, stays as it is.
+            var tagList = tags.ToList();
+            tagList.Add("nonfatal");
+            RaygunClient.Current.SendInBackground(e, tagList);
         }
 
         public void LogNetworkCall(string name, long milliseconds)

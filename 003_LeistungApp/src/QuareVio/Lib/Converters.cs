@@ -17,11 +17,11 @@ namespace QuareVio.Lib
                 // Uses the current thread culture, not the culture argument, to format.
                 string localizedDouble = string.Format("{0:n2}", value);
 
-                // Only the comma separator is swapped; with a culture like de-DE the group
-                // separator "." is also present, so 1234.5 becomes "1.234.50".
+                // The comma separator is swapped; a culture like de-DE also groups with ".", so the
+                // group separator is dropped first and 1234.5 becomes "1234.50".
                 if (culture.NumberFormat.NumberDecimalSeparator == ",")
                 {
-                    localizedDouble = localizedDouble.Replace(",", ".");
+                    localizedDouble = localizedDouble.Replace(culture.NumberFormat.NumberGroupSeparator, "").Replace(",", ".");
                 }
                 // Zero displays as an empty field, so the user sees a blank instead of 0.00.
                 if (string.Equals(localizedDouble, "0.00"))

@@ -59,7 +59,15 @@ namespace LeistungApp.Views.MasterPage
                 return;
 
             App.ShowLoading(true, AppResources.StammdatenWerdenAktualisiert);
-            await AppManager.MasterDataManager.RefreshMasterDataAsync();
+            try
+            {
+                await AppManager.MasterDataManager.RefreshMasterDataAsync();
+            }
+            catch (Exception)
+            {
+                // ignored, as in SettingsPage: the loading dialog still closes
+            }
+
             App.ShowLoading(false);
         }
     }

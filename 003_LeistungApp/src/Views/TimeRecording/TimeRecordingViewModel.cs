@@ -155,6 +155,8 @@ namespace LeistungApp.Views.TimeRecording
 				case "stop":
 					TimeRecordingStatus = TimeRecordingStatus.Stopped;
 					_timeRecordingService.StopRecording(_editRapport);
+					// No record is active any more, so the timer stops moving the period and worked time.
+					_activeTimeRecord = null;
 					// Only stopping recalculates the report's total employee time. Start and pause
 					// only change the active record.
 					UpdateTotalTime();

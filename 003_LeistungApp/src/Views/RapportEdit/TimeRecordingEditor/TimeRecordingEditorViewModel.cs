@@ -174,15 +174,15 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
             if (!confirmed)
                 return;
 
-            // The list is cleared only if the service reports success. Foreign rows are removed
-            // from the view as well.
+            // The rows are removed only if the service reports success, and only those it deleted:
+            // the own finished entries. Foreign and unfinished rows stay.
             if (_timeRecordingService.DeleteFinishedEmployeeDetails(_report, _employee))
             {
                 // Removing from the end raises one remove notification per item, instead of the
                 // single reset that Clear would raise.
-                while (Items.Any())
+                foreach (var item in Items.Where(next => !next.IsForeign && next.Model.Start != null && next.Model.End != null).Reverse().ToList())
                 {
-                    Items.RemoveAt(Items.Count - 1);
+                    Items.Remove(item);
                 }
 
                 InvalidateTotalDuration();
@@ -324,12 +324,16 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
                     return Task.FromResult(false);
 
                 Lohnart lohnart = null;
+                var picked = new TaskCompletionSource<bool>();
                 // The picker is modal and calls back later. The wage type is applied inside the
                 // callback, and a null selection leaves the entry unchanged.
                 this.PushModalPage(new WageTypePickerPage(vms =>
                 {
                     if (vms == null)
+                    {
+                        picked.SetResult(false);
                         return;
+                    }
 
                     lohnart = vms.Model;
 
@@ -341,10 +345,12 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
                             InvalidateOverlaps();
                         }
                     }
+
+                    picked.SetResult(true);
                 }), UIModalPresentationStyle.FormSheet);
 
-                // Returns before the user has picked anything.
-                return Task.FromResult(true);
+                // Completes once the user has picked, so the completion check sees the new wage type.
+                return picked.Task;
             }));
         }
 
