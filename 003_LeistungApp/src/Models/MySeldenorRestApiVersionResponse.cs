@@ -46,15 +46,16 @@ namespace LeistungApp.Models
                 return true;
             }
 
-            // A missing or unparseable version string gives false.
-            if (self.Version == null)
+            // Parsed once; a missing or unparseable version string gives false.
+            var version = self.Version;
+            if (version == null)
             {
                 return false;
             }
 
             // Examples: 21.0.0 gives false, 21.0.1 gives true, 21.1.0 and 22.0.0 give true, and
             // 20.9.9 gives false. A two-part "21.0" has Build -1, so it also gives false.
-            return self.Version.Major > 21 || (self.Version.Major == 21 && !(self.Version.Minor == 0 && self.Version.Build < 1));
+            return version.Major > 21 || (version.Major == 21 && !(version.Minor == 0 && version.Build < 1));
         }
     }
 }
