@@ -72,10 +72,10 @@ namespace Seldenor.FormsKit.Android
                 // no longer unfocus this control.
                 if (e.OldElement != null)
                 {
-                    ((ExtendedEntry)e.OldElement).ForceUnfocusRequested -= Element_FocusChangeRequested;
+                    ((ExtendedEntry)e.OldElement).ForceUnfocusRequested -= Element_ForceUnfocusRequested;
                 }
 
-                ExtendedElement!.ForceUnfocusRequested += Element_FocusChangeRequested;
+                ExtendedElement!.ForceUnfocusRequested += Element_ForceUnfocusRequested;
             }
         }
 
@@ -141,10 +141,10 @@ namespace Seldenor.FormsKit.Android
                 // touch that lands while no icon is shown falls through to normal handling.
                 if (Control.GetCompoundDrawables()[2] != null)
                 {
-                    var leftButton = Control.GetCompoundDrawables()[2];
+                    var buttonIcon = Control.GetCompoundDrawables()[2];
                     // The hit area is the icon's width measured back from Control.Right. GetX is
                     // relative to the view, so this comparison assumes the view's Left is zero.
-                    if (e.Event.GetX() >= Control.Right - leftButton!.Bounds.Width() &&
+                    if (e.Event.GetX() >= Control.Right - buttonIcon!.Bounds.Width() &&
                         e.Event.GetX() <= Control.Right)
                     {
                         if (ExtendedElement.Button == ExtendedEntry.ExtendedEntryButton.Clear)
@@ -245,7 +245,7 @@ namespace Seldenor.FormsKit.Android
             {
                 if (ExtendedElement != null)
                 {
-                    ExtendedElement.ForceUnfocusRequested -= Element_FocusChangeRequested;
+                    ExtendedElement.ForceUnfocusRequested -= Element_ForceUnfocusRequested;
                 }
                 
                 _isListeningAlready = false;
@@ -285,7 +285,7 @@ namespace Seldenor.FormsKit.Android
             }
         }
 
-        private void Element_FocusChangeRequested(object? sender, EventArgs e)
+        private void Element_ForceUnfocusRequested(object? sender, EventArgs e)
         {
             // Clearing focus does not hide the soft keyboard, so the keyboard is hidden explicitly
             // afterwards. IsFocused is then set on the element directly.

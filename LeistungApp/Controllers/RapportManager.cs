@@ -50,7 +50,7 @@ namespace LeistungApp.Controllers
                 // On an empty table no query runs and an empty list comes back, never null.
                 if (sqlite.Table<Rapport>().Count() > 0)
                 {
-                    if (t == RapportsType.Eroeffnete)
+                    if (t == RapportsType.Offene)
                         lResult = sqlite.Query<Rapport>("SELECT * FROM Rapports WHERE UserId=? AND (ABGEGEBEN=0 OR ABGEGEBEN IS NULL) ORDER BY DATUM DESC", iUserId).ToList();
                     else if (t == RapportsType.Abgegebene)
                         lResult = sqlite.Query<Rapport>("SELECT * FROM Rapports WHERE UserId=? AND ABGEGEBEN=1 ORDER BY DATUM DESC", iUserId).ToList();
@@ -78,7 +78,7 @@ namespace LeistungApp.Controllers
 
                 // The open list counts a NULL ABGEGEBEN as not submitted, the same as in the query
                 // without a date.
-                if (t == RapportsType.Eroeffnete)
+                if (t == RapportsType.Offene)
                     lResult = sqlite.Query<Rapport>("SELECT * FROM Rapports WHERE UserId=? AND (ABGEGEBEN=0 OR ABGEGEBEN IS NULL) AND DATUM>=? AND DATUM<=?", iUserId, d.Ticks, d.AddDays(1).Ticks - 1).ToList();
                 else if (t == RapportsType.Abgegebene)
                     lResult = sqlite.Query<Rapport>("SELECT * FROM Rapports WHERE UserId=? AND ABGEGEBEN=1 AND DATUM>=? AND DATUM<=?", iUserId, d.Ticks, d.AddDays(1).Ticks - 1).ToList();

@@ -34,7 +34,7 @@ namespace LeistungApp.Extentions
         /// Resolves the stack to navigate on, either the main page itself or the detail of a flyout
         /// page. It is null for any other root, and every helper below then does nothing.
         /// </summary>
-        private static NavigationPage Navigation => 
+        private static NavigationPage CurrentNavigationPage => 
             App.MainPage is NavigationPage page ? page:
             App.MainPage is FlyoutPage flyoutPage && flyoutPage.Detail != null && flyoutPage.Detail is NavigationPage ? flyoutPage.Detail as NavigationPage : null;
             
@@ -45,11 +45,11 @@ namespace LeistungApp.Extentions
         /// </summary>
         public static void PopPage(this ViewModelBase self)
         {
-            if (Navigation == null)
+            if (CurrentNavigationPage == null)
                 return;
 
-            if (Navigation.CurrentPage?.BindingContext != null && Navigation.CurrentPage.BindingContext == self)
-                Navigation.PopAsync();
+            if (CurrentNavigationPage.CurrentPage?.BindingContext != null && CurrentNavigationPage.CurrentPage.BindingContext == self)
+                CurrentNavigationPage.PopAsync();
         }
 
         /// <summary>
@@ -57,17 +57,17 @@ namespace LeistungApp.Extentions
         /// </summary>
         public static void PopModalPage(this ViewModelBase self)
         {
-            if (Navigation == null)
+            if (CurrentNavigationPage == null)
                 return;
 
-            Navigation.Navigation.SafePopModalAsync();
+            CurrentNavigationPage.Navigation.SafePopModalAsync();
         }
 
 
         public static void PushPage(this ViewModelBase self, Page page)
         {
-            if (Navigation != null)
-                Navigation.PushAsync(page);
+            if (CurrentNavigationPage != null)
+                CurrentNavigationPage.PushAsync(page);
         }
 
         /// <summary>
@@ -77,18 +77,18 @@ namespace LeistungApp.Extentions
         /// </summary>
         public static void PushModalPage(this ViewModelBase self, Page page, UIModalPresentationStyle presentationStyle = UIModalPresentationStyle.FormSheet)
         {
-            if (Navigation == null)
+            if (CurrentNavigationPage == null)
                 return;
             
             if (page is PopupPage popupPage && (self.IsTablet() || self.IsAndroid()))
-                Navigation.Navigation.PushPopupAsync(popupPage);
+                CurrentNavigationPage.Navigation.PushPopupAsync(popupPage);
             else
             {
                 var navPage = new NavigationPage(page);
 
                 navPage.On<iOS>().SetModalPresentationStyle(presentationStyle);
 
-                Navigation.Navigation.PushModalAsync(navPage);
+                CurrentNavigationPage.Navigation.PushModalAsync(navPage);
             }
         }
 

@@ -156,12 +156,12 @@ namespace LeistungApp.Controllers.TimeRecording
             var rvalue = new List<TimeRecordingEmployeeDetailModel>();
             foreach (var foreignReport in this._databaseService.RunInContext(sqlite =>
             {
-                var todayDate = report.DATUM.Date;
-                var currentUserId = report.UserId;
+                var reportDate = report.DATUM.Date;
+                var reportUserId = report.UserId;
                 // The date filter runs in memory after the query because it compares only the date
                 // part of the report date; the query itself matches the same user and excludes
                 // this report.
-                return sqlite.Table<Rapport>().Where(next => next.UserId == currentUserId && next.Id != report.Id).ToList().Where(next => next.DATUM.Date == todayDate).ToList();
+                return sqlite.Table<Rapport>().Where(next => next.UserId == reportUserId && next.Id != report.Id).ToList().Where(next => next.DATUM.Date == reportDate).ToList();
             }, nameof(this.GetForeignEmployeeDetails)))
             {
                 // The foreign report's details are loaded here, but only its Id is used in the
@@ -307,9 +307,9 @@ namespace LeistungApp.Controllers.TimeRecording
             var end = timeRecording.Start.Value.Date < milestone.Date ? new DateTime(timeRecording.Start.Value.Year, timeRecording.Start.Value.Month, timeRecording.Start.Value.Day, 23, 59, 59) : milestone;
             var details = this._databaseService.RunInContext(sqlite => sqlite.Table<TimeRecordingEmployeeDetailModel>().Where(next => next.TimeRecordingId == timeRecording.Id).ToList(), nameof(this.StopExistingRecording));
 
-            foreach (var dt in details)
+            foreach (var detail in details)
             {
-                dt.End = end;
+                detail.End = end;
             }
 
             // Employee entries are closed before the recording itself, and both get the same end

@@ -59,8 +59,8 @@ namespace LeistungApp.Controllers.TimeRecording
         {
             if (item.Model.End is DateTime current)
                 item.Model.End = new DateTime((current.Year), current.Month, current.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
-            else if (item.Model.Start is DateTime end)
-                item.Model.End = new DateTime(end.Year, end.Month, end.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
+            else if (item.Model.Start is DateTime start)
+                item.Model.End = new DateTime(start.Year, start.Month, start.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
             else
                 item.Model.End = new DateTime(newValue.Ticks);
 
@@ -85,9 +85,9 @@ namespace LeistungApp.Controllers.TimeRecording
                             return empDetailsFinished[i];
 
                 foreach (var next in self.GetForeignEmployeeDetails(report, employee))
-                    foreach (var running in empDetailsFinished)
-                        if (next.IsOverlapping(running))
-                            return running;
+                    foreach (var finished in empDetailsFinished)
+                        if (next.IsOverlapping(finished))
+                            return finished;
             }
 
             return null;

@@ -56,16 +56,16 @@ namespace LeistungApp.Models.TimeRecording
                 return Decimal.Zero;
             }
 
-            var fromTimeWithoutMinutesAndSeconds = self.Start.Value.GetTimeOfDayWithoutSecond();
-            var startTimeWithoutMinutesAndSeconds = self.End.Value.GetTimeOfDayWithoutSecond();
+            var startWithoutSecond = self.Start.Value.GetTimeOfDayWithoutSecond();
+            var endWithoutSecond = self.End.Value.GetTimeOfDayWithoutSecond();
 
             // An end before the start gives zero, because times are not wrapped past midnight.
-            if (startTimeWithoutMinutesAndSeconds < fromTimeWithoutMinutesAndSeconds)
+            if (endWithoutSecond < startWithoutSecond)
             {
                 return Decimal.Zero;
             }
 
-            return Convert.ToDecimal((startTimeWithoutMinutesAndSeconds - fromTimeWithoutMinutesAndSeconds).TotalHours);
+            return Convert.ToDecimal((endWithoutSecond - startWithoutSecond).TotalHours);
         }
 
         /// <summary>

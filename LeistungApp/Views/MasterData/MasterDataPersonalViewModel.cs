@@ -45,13 +45,13 @@ namespace LeistungApp.Views.MasterData
             image.SetBinding(Image.IsVisibleProperty, new Binding("IsSelected"));
             grid.Children.Add(image, 0, 0);
 
-            var labelCompanyCode = new Label
+            var labelNr = new Label
             {
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalOptions = LayoutOptions.StartAndExpand,
             };
-            labelCompanyCode.SetBinding(Label.TextProperty, new Binding("INR"));
-            grid.Children.Add(labelCompanyCode, 1, 0);
+            labelNr.SetBinding(Label.TextProperty, new Binding("INR"));
+            grid.Children.Add(labelNr, 1, 0);
 
             var labelName = new Label
             {

@@ -1,13 +1,12 @@
 namespace LeistungApp.Views.MasterPage
 {
     /// <summary>
-    /// Which reports a list shows. Offene and Eroeffnete both name the open (not submitted) reports.
+    /// Which reports a list shows: Offene are the open (not submitted) reports.
     /// </summary>
     public enum RapportsType
     {
         Undefined,
         Offene,
-        Eroeffnete = Offene,
         Abgegebene
     }
 }

@@ -110,10 +110,10 @@ namespace LeistungApp.Views.RapportEdit
 				del.SetBinding(Button.CommandParameterProperty, new Binding("."));
 				del.Clicked += (sender, e) =>
 				{
-					var purchase = (RapportDetailMaterial)((Button)sender).CommandParameter;
+					var material = (RapportDetailMaterial)((Button)sender).CommandParameter;
 					// Removes the group from the collection it belongs to, and the grouped list
 					// drops it along with its items.
-					purchase.MaterialList.Remove(purchase);
+					material.MaterialList.Remove(material);
 				};
 
 				rowGrid.Children.Add(del, 3, 0);

@@ -93,8 +93,8 @@ namespace LeistungApp.Views.RapportEdit
 
                 if (AppManager.RapportManager.EditRapport != null && AppManager.RapportManager.EditRapport.ABGEGEBEN)
                     return;
-                var levelButton = (Button)sender;
-                var detail = (RapportDetailPersonalVorgang)levelButton.CommandParameter;
+                var lstaButton = (Button)sender;
+                var detail = (RapportDetailPersonalVorgang)lstaButton.CommandParameter;
 
                 // The change itself is left to whoever subscribes to this message name; both the
                 // message type and the string key have to match the subscriber.

@@ -217,16 +217,16 @@ namespace LeistungApp.Views.TimeRecording
 
 		private void SelectWageType()
 		{
-			var page = new ContinuousWageTypePickerPage(vms =>
+			var page = new ContinuousWageTypePickerPage(selected =>
 			{
 				// A null result means the picker closed without a choice, so the wage type stays
 				// as it was.
-				if (vms == null)
+				if (selected == null)
 				{
 					return;
 				}
 
-				Lohnart = vms.Model;
+				Lohnart = selected.Model;
 
 				Debug.Assert(_editRapport != null, $"{nameof(_editRapport)} != null");
 				_editRapport?.SetNewPersonalWageType(Lohnart);

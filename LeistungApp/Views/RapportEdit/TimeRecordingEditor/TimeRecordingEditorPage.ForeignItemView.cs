@@ -17,7 +17,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
         /// Builds a fresh row view on every call; nothing is shared between rows. The entry itself
         /// is the row's binding context.
         /// </summary>
-        private object LoadTimeRecordingItemTemplate()
+        private object CreateForeignTimeRecordingItemView()
         {
             var grid = new Grid();
 

@@ -25,7 +25,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
             collectionView.ItemTemplate = new TimeRecordingItemTemplateSelector
             {
                 Default = new DataTemplate(CreateTimeRecordingItemView),
-                Foreign = new DataTemplate(LoadTimeRecordingItemTemplate),
+                Foreign = new DataTemplate(CreateForeignTimeRecordingItemView),
             };
 
             // BindingContext is set by InitializeComponent, so Prepare must follow it.

@@ -43,7 +43,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
         public ObservableCollection<TimeRecordingEditorItemViewModel> Items { get; }
 
         private ICommand _closeCommand;
-        public ICommand CloseCommand => _closeCommand ?? (_closeCommand = new Command(CloseAsync));
+        public ICommand CloseCommand => _closeCommand ?? (_closeCommand = new Command(Close));
 
         private ICommand _deleteAllCommand;
         public ICommand DeleteAllCommand => _deleteAllCommand ?? (_deleteAllCommand = new Command(async () => await DeleteAllAsync()));
@@ -52,7 +52,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
         public ICommand AddNewCommand => _addNewCommand ?? (_addNewCommand = new Command(async () => await AddNewAsync()));
 
         private ICommand _deleteItemCommand;
-        public ICommand DeleteItemCommand => _deleteItemCommand ?? (_deleteItemCommand = new Command<TimeRecordingEditorItemViewModel>(item => DeleteItemAsync(item)));
+        public ICommand DeleteItemCommand => _deleteItemCommand ?? (_deleteItemCommand = new Command<TimeRecordingEditorItemViewModel>(item => DeleteItem(item)));
 
         private ICommand _selectTimeFromCommand;
         public ICommand SelectTimeFromCommand => _selectTimeFromCommand ?? (_selectTimeFromCommand = new Command<TimeRecordingEditorItemViewModel>(async item => await SelectTimeFromAsync(item)));
@@ -219,7 +219,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
             return Task.CompletedTask;
         }
 
-        private void DeleteItemAsync(TimeRecordingEditorItemViewModel item)
+        private void DeleteItem(TimeRecordingEditorItemViewModel item)
         {
             // Foreign entries belong to other reports and are never deleted from here.
             if (IsReadOnly || item.IsForeign)
@@ -327,15 +327,15 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
                 var picked = new TaskCompletionSource<bool>();
                 // The picker is modal and calls back later. The wage type is applied inside the
                 // callback, and a null selection leaves the entry unchanged.
-                this.PushModalPage(new WageTypePickerPage(vms =>
+                this.PushModalPage(new WageTypePickerPage(selected =>
                 {
-                    if (vms == null)
+                    if (selected == null)
                     {
                         picked.SetResult(false);
                         return;
                     }
 
-                    lohnart = vms.Model;
+                    lohnart = selected.Model;
 
                     if (lohnart != null)
                     {
@@ -413,7 +413,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
             }
         }
 
-        private void CloseAsync()
+        private void Close()
         {
             this.PopModalPage();
         }
