@@ -41,7 +41,7 @@ namespace LeistungApp.Controllers
 
         public IList<Rapport> GetRapports(RapportsType t)
         {
-            var list = _databaseService.RunInContext(sqlite =>
+            return _databaseService.RunInContext(sqlite =>
             {
                 var lResult = new List<Rapport>();
 
@@ -60,8 +60,6 @@ namespace LeistungApp.Controllers
 
                 return lResult;
             }, "GetRapports");
-
-            return list;
         }
 
         /// <summary>
@@ -71,7 +69,7 @@ namespace LeistungApp.Controllers
         /// </summary>
         public IList<Rapport> GetRapports(RapportsType t, DateTime d)
         {
-            var list = _databaseService.RunInContext(sqlite =>
+            return _databaseService.RunInContext(sqlite =>
             {
                 var lResult = new List<Rapport>();
                 var iUserId = _userAuthService.CurrentUser.Id;
@@ -87,8 +85,6 @@ namespace LeistungApp.Controllers
 
                 return lResult;
             }, "GetRapports");
-
-            return list;
         }
 
         /// <summary>
@@ -543,8 +539,7 @@ namespace LeistungApp.Controllers
             item.SetTimeRecordingDetails(_timeRecordingService.GetDetails(item));
             try
             {
-                var result = await _restService.CommitRapports(new List<Rapport> { item });
-                return result;
+                return await _restService.CommitRapports(new List<Rapport> { item });
             }
             finally
             {

@@ -146,7 +146,7 @@ namespace LeistungApp.Controllers
                 try
                 {
                     var uri = new Uri(SELDENORWebserviceURI("LEISTUNG_VORGAENGE"));
-                    items = (await _httpClientService.PerformGetAsync<List<Vorgang>>(uri, seldenorUsername, seldenorPassword, true));
+                    items = await _httpClientService.PerformGetAsync<List<Vorgang>>(uri, seldenorUsername, seldenorPassword, true);
                 }
                 catch (Exception ex)
                 {

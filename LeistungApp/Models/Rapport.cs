@@ -311,9 +311,7 @@ namespace LeistungApp.Models
         {
             // Serializes the whole details object, including TimeRecordingList when it is not
             // null.
-            var json = JsonConvert.SerializeObject(self.Details);
-
-            self.DetailsJSON = json;
+            self.DetailsJSON = JsonConvert.SerializeObject(self.Details);
         }
 
         /// <summary>
@@ -364,8 +362,7 @@ namespace LeistungApp.Models
             {
                 if (isTimeRecordingAvailable)
                 {
-                    var employeeTimeSum = timeRecordingService.GetEmployeeTimeSum(self, employee);
-                    employee.EmployeeTimeSum = employeeTimeSum;
+                    employee.EmployeeTimeSum = timeRecordingService.GetEmployeeTimeSum(self, employee);
                 }
                 else
                 {

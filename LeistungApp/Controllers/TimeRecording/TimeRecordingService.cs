@@ -50,12 +50,7 @@ namespace LeistungApp.Controllers.TimeRecording
 
             // Unlike the lookup used by start, pause and stop, this one does not require a start
             // time and takes the first open recording it finds.
-            var timeRecording = this._databaseService.RunInContext(sqlite => sqlite.Table<TimeRecordingModel>().Where(next => next.ReportId == report.Id && next.End == null).FirstOrDefault(), nameof(this.GetActiveRecording));
-
-            if (timeRecording is null)
-                return null;
-
-            return timeRecording;
+            return this._databaseService.RunInContext(sqlite => sqlite.Table<TimeRecordingModel>().Where(next => next.ReportId == report.Id && next.End == null).FirstOrDefault(), nameof(this.GetActiveRecording));
         }
 
         public TimeRecordingModel StartRecording(Rapport report, Lohnart lohnart)
@@ -117,7 +112,7 @@ namespace LeistungApp.Controllers.TimeRecording
 
         public bool DeleteAll(Rapport report)
         {
-            var result = this._databaseService.RunInContext(sqlite =>
+            return this._databaseService.RunInContext(sqlite =>
             {
                 // Employee entries are deleted together with the recordings they belong to. The
                 // result is true when either table lost at least one row.
@@ -125,8 +120,6 @@ namespace LeistungApp.Controllers.TimeRecording
                 var deletedTimeRecordingModels = sqlite.Table<TimeRecordingModel>().Delete(next => next.ReportId == report.Id);
                 return deletedEmployeeModels > 0 || deletedTimeRecordingModels > 0;
             }, nameof(this.DeleteAll));
-
-            return result;
         }
 
         public IList<TimeRecordingEmployeeDetailModel> GetDetails(Rapport report)
@@ -217,7 +210,7 @@ namespace LeistungApp.Controllers.TimeRecording
             // continues where the last one ended.
             var lastSaved = this._databaseService.RunInContext(sqlite => sqlite.Table<TimeRecordingEmployeeDetailModel>().Where(next => next.ReportId == report.Id && next.EmployeeInr == employeeInr && next.End != null).OrderByDescending(next => next.Id).FirstOrDefault(), nameof(this.CreateNewEmployeeDetail));
 
-            var rvalue = this._databaseService.RunInContext(sqlite =>
+            return this._databaseService.RunInContext(sqlite =>
             {
                 // The entry has no recording Id and no end, which marks it as entered by hand and
                 // still open.
@@ -236,8 +229,6 @@ namespace LeistungApp.Controllers.TimeRecording
                 sqlite.Insert(item);
                 return item;
             }, nameof(this.CreateNewEmployeeDetail));
-
-            return rvalue;
         }
 
         #endregion Interface Method Implementation 'ITimeRecordingService'
@@ -328,8 +319,7 @@ namespace LeistungApp.Controllers.TimeRecording
             {
                 // Of the open recordings for the report, the last one returned is used; the others
                 // are left untouched.
-                var last = sqlite.Table<TimeRecordingModel>().Where(next => next.ReportId == report.Id && next.Start != null && next.End == null).LastOrDefault();
-                return last;
+                return sqlite.Table<TimeRecordingModel>().Where(next => next.ReportId == report.Id && next.Start != null && next.End == null).LastOrDefault();
             }, nameof(this.GetExistingActiveRecording));
         }
 

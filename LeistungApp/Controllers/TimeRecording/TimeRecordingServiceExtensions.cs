@@ -45,7 +45,7 @@ namespace LeistungApp.Controllers.TimeRecording
             // is dropped, so 1.02:30 becomes 02:30. Without a Start, the ticks alone give a time
             // on 0001-01-01.
             if (item.Model.Start is DateTime current)
-                item.Model.Start = new DateTime((current.Year), current.Month, current.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
+                item.Model.Start = new DateTime(current.Year, current.Month, current.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
             else
                 item.Model.Start = new DateTime(newValue.Ticks);
 
@@ -58,7 +58,7 @@ namespace LeistungApp.Controllers.TimeRecording
         public static bool SetNewTimeTo(this ITimeRecordingService self, TimeRecordingEditorItemViewModel item, TimeSpan newValue)
         {
             if (item.Model.End is DateTime current)
-                item.Model.End = new DateTime((current.Year), current.Month, current.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
+                item.Model.End = new DateTime(current.Year, current.Month, current.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
             else if (item.Model.Start is DateTime start)
                 item.Model.End = new DateTime(start.Year, start.Month, start.Day, newValue.Hours, newValue.Minutes, newValue.Seconds);
             else

@@ -45,9 +45,7 @@ namespace QuareVio.Lib
 
                 // Null headers and null error handler are passed; errors surface only as
                 // exceptions or a null result.
-                var result = await HttpClientService.PerformPostAsync<UserLoginResponse>(uri, content, null, (HttpClientContentHandlerErrorDelegate)null);
-
-                return result;
+                return await HttpClientService.PerformPostAsync<UserLoginResponse>(uri, content, null, (HttpClientContentHandlerErrorDelegate)null);
             }
             catch (Exception ex)
             {
@@ -72,9 +70,7 @@ namespace QuareVio.Lib
               });
               var content = new StringContent(jsonCont, Encoding.UTF8, "application/json");
 
-              var result = await HttpClientService.PerformPostAsync<StandardResponse>(uri, content, null, (HttpClientContentHandlerErrorDelegate)null);
-
-              return result;
+              return await HttpClientService.PerformPostAsync<StandardResponse>(uri, content, null, (HttpClientContentHandlerErrorDelegate)null);
           }
           catch (Exception ex)
           {

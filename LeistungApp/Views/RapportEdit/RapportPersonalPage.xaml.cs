@@ -42,7 +42,7 @@ namespace LeistungApp.Views.RapportEdit
                     "TimeRecordingViewModel",
                     typeof(TimeRecordingViewModel),
                     typeof(RapportPersonalPage),
-                    (TimeRecordingViewModel)null,
+                    null,
                     BindingMode.OneWay
                 );
 

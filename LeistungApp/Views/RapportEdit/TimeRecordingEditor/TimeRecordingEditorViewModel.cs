@@ -256,7 +256,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 
         private async Task SelectTimeFromAsync(TimeRecordingEditorItemViewModel item)
         {
-            await TryCompleteItemAsync(item, new Func<Task<bool>>(async () =>
+            await TryCompleteItemAsync(item, async () =>
             {
                 if (IsReadOnly || item.IsForeign)
                     return false;
@@ -282,12 +282,12 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
                 }
 
                 return false;
-            }));
+            });
         }
 
         private async Task SelectTimeToAsync(TimeRecordingEditorItemViewModel item)
         {
-            await TryCompleteItemAsync(item, new Func<Task<bool>>(async () =>
+            await TryCompleteItemAsync(item, async () =>
             {
                 if (IsReadOnly || item.IsForeign)
                     return false;
@@ -313,12 +313,12 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
                 }
 
                 return false;
-            }));
+            });
         }
 
         private async Task SelectWageTypeAsync(TimeRecordingEditorItemViewModel item)
         {
-            await TryCompleteItemAsync(item, new Func<Task<bool>>(() =>
+            await TryCompleteItemAsync(item, () =>
             {
                 if (IsReadOnly || item.IsForeign)
                     return Task.FromResult(false);
@@ -351,7 +351,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 
                 // Completes once the user has picked, so the completion check sees the new wage type.
                 return picked.Task;
-            }));
+            });
         }
 
         private void ShowEntryError(TimeRecordingEditorItemViewModel item)

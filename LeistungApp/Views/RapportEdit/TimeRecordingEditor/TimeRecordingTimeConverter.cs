@@ -51,7 +51,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 			{
 				Text = "\uF150",
 				FontSize = 10,
-				FontFamily = (string)(OnPlatform<string>)Application.Current.Resources[@"fontAwesome5"],
+				FontFamily = (OnPlatform<string>)Application.Current.Resources[@"fontAwesome5"],
 				TextColor = (Color)Application.Current.Resources[@"ColorAccent"],
 			});
 
