@@ -33,7 +33,7 @@ namespace LeistungApp.Droid
 
 			// Attached before the rest of startup so crashes there are reported too.
 			RaygunClient
-				.Initialize("YOUR_RAYGUN_API_KEY")
+				.Initialize(RaygunExceptionReporterAdapter.ApiKey)
 				.AttachCrashReporting();
 
 			Xamarin.Essentials.Platform.Init(this);

@@ -3,6 +3,7 @@ namespace LeistungApp.Controllers.TimeRecording
     using LeistungApp.Controllers.Database;
     using LeistungApp.Models;
     using LeistungApp.Models.TimeRecording;
+    using LeistungApp.Views.RapportEdit.TimeRecordingEditor;
     using SQLite;
     using System;
     using System.Collections.Generic;
@@ -218,7 +219,7 @@ namespace LeistungApp.Controllers.TimeRecording
                 {
                     ReportId = report.Id,
                     TimeRecordingId = default(int?),
-                    WageType = wageType?.LSTA ?? 0,
+                    WageType = wageType?.LSTA ?? WageType.Undefined,
                     WageTypeTitle = wageType?.LSTA_BEZ,
                     WageTypeGroup = wageType?.GRUPPE ?? 0,
                     EmployeeInr = employeeInr,

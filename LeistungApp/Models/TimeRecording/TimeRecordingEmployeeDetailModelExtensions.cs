@@ -1,5 +1,6 @@
 using System;
 using LeistungApp.Extentions;
+using LeistungApp.Views.RapportEdit.TimeRecordingEditor;
 using Newtonsoft.Json;
 
 using Xamarin.Forms.Internals;
@@ -46,7 +47,7 @@ namespace LeistungApp.Models.TimeRecording
         /// </summary>
         public static Decimal GetDisplayedDuration(this TimeRecordingEmployeeDetailModel self)
         {
-            if (self.WageType == 0)
+            if (self.WageType == WageType.Undefined)
             {
                 return Decimal.Zero;
             }

@@ -33,19 +33,19 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 			{
 				RowDefinitions =
 				{
-					new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") },
+					new RowDefinition { Height = GridLength.Auto },
 				},
 				ColumnDefinitions =
 				{
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("42") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1") },
-					new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
+					new ColumnDefinition { Width = new GridLength(42) },
+					new ColumnDefinition { Width = new GridLength(1) },
+					new ColumnDefinition { Width = GridLength.Star },
+					new ColumnDefinition { Width = new GridLength(1) },
+					new ColumnDefinition { Width = GridLength.Star },
+					new ColumnDefinition { Width = new GridLength(1) },
+					new ColumnDefinition { Width = GridLength.Star },
+					new ColumnDefinition { Width = new GridLength(1) },
+					new ColumnDefinition { Width = GridLength.Star },
 				},
 			};
 			// Three flags feed one colour; the converter alone decides which wins when several are
@@ -64,8 +64,8 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 			var errorLabel = new ExtendedLabel
 			{
 				Margin = new Thickness(6,0,0,0),
-				VerticalTextAlignment = (TextAlignment) new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-				HorizontalTextAlignment = (TextAlignment) new TextAlignmentConverter().ConvertFromInvariantString("Center"),
+				VerticalTextAlignment = TextAlignment.Center,
+				HorizontalTextAlignment = TextAlignment.Center,
 			};
 			errorLabel.SetBinding(Label.TextProperty, new Binding("HasError") { Converter = (IValueConverter)App.Current.Resources["ErrorStatusToSymbol"] });
 			errorLabel.SetBinding(Label.TextColorProperty, new Binding("HasError") { Converter = (IValueConverter)App.Current.Resources["ErrorStatusToColor"] });
@@ -90,7 +90,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 			{
 				Margin = new Thickness(0,0,6,0),
 				FontSize = Device.GetNamedSize (NamedSize.Small, typeof(Label)),
-				VerticalTextAlignment = (TextAlignment) new TextAlignmentConverter().ConvertFromInvariantString("Center"),
+				VerticalTextAlignment = TextAlignment.Center,
 			};
 			durationLabel.SetBinding(Label.TextProperty, new Binding("DurationStr"));
 			grid.Children.Add(durationLabel, 8, 0);
@@ -109,7 +109,7 @@ namespace LeistungApp.Views.RapportEdit.TimeRecordingEditor
 			var label = new ExtendedLabel
 			{
 				FontSize = Device.GetNamedSize (NamedSize.Small, typeof(Label)),
-				VerticalTextAlignment = (TextAlignment) new TextAlignmentConverter().ConvertFromInvariantString("Center"),
+				VerticalTextAlignment = TextAlignment.Center,
 			};
 			// FormattedText rather than Text, so the converter is expected to return formatted
 			// text.
