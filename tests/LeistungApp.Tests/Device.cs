@@ -103,7 +103,7 @@ namespace LeistungApp.Tests
 
         /// <summary>
         /// What the login does once the licence is granted (LoginViewModel.OnLoginContinuation): the
-        /// licence server stand-in always refuses, so tests of the jobs after login begin here.
+        /// licence server stand-in always refuses, so tests of what follows the login begin here.
         /// </summary>
         public string LoginBehindLicence(string user = "hmeier", string password = "Meier2024", string domain = "MEIERBAU", string kundenNr = "40211")
         {

@@ -38,7 +38,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job02_LoginWithOneDomainEndsAtLicenceMessageAndKeepsLogin()
+        public void LoginWithOneDomainEndsAtLicenceMessageAndKeepsLogin()
         {
             FreshLoginPage();
             _device.Run("toggle 5");
@@ -57,7 +57,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job02_SeveralDomainsGiveAChoice()
+        public void SeveralDomainsGiveAChoice()
         {
             FreshLoginPage();
 
@@ -71,7 +71,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job02_WrongPasswordShowsMessageAndShortEntriesKeepLoginDisabled()
+        public void WrongPasswordShowsMessageAndShortEntriesKeepLoginDisabled()
         {
             FreshLoginPage();
 
@@ -85,7 +85,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job03_PasswordResetShowsSuccessOrFailure()
+        public void PasswordResetShowsSuccessOrFailure()
         {
             FreshLoginPage();
 
@@ -120,7 +120,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job04_ResumeChecksSavedLoginOnceADayAndLogsOutOnRefusedLicence()
+        public void ResumeChecksSavedLoginOnceADayAndLogsOutOnRefusedLicence()
         {
             _device.LoginBehindLicence();
 
@@ -135,7 +135,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job04_ResumeWithChangedPasswordLogsOutWithItsReason()
+        public void ResumeWithChangedPasswordLogsOutWithItsReason()
         {
             // The stored master data stay: the domain is known.
             _device.LoginBehindLicence();
@@ -149,7 +149,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job07_LogoutInSettingsShowsLoginPage()
+        public void LogoutInSettingsShowsLoginPage()
         {
             var screen = _device.LoginBehindLicence();
             screen = _device.Run($"tap {Device.Number(screen, "[menu]")}");
@@ -162,12 +162,12 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job21_LoginFieldsOnAndroid()
+        public void LoginFieldsOnAndroid()
         {
             FreshLoginPage();
             var (user, password) = _device.Do(() =>
             {
-                var page = (Page)((NavigationPage)Application.Current.MainPage).CurrentPage;
+                var page = ((NavigationPage)Application.Current.MainPage).CurrentPage;
                 return (page.FindByName<ExtendedEntry>("usernameEntry"), page.FindByName<ExtendedEntry>("passwordEntry"));
             });
             EditText Native(ExtendedEntry entry) => (EditText)DroidPlatform.GetRenderer(entry).View;
@@ -191,30 +191,30 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job22_ErrorReportsAndNetworkTimingsGoToTheLog()
+        public void ErrorReportsAndNetworkTimingsGoToTheLog()
         {
             _device.LoginBehindLicence();
-            var tags = new List<string> { "Job22 list" };
+            var tags = new List<string> { "list tag" };
 
             var log = Capture(() =>
             {
                 Resume();
                 _device.Run("answer OK");
-                _device.Do(() => Device.Get<IDatabaseService>().RunInContext(db => db.Execute("UPDATE KeineTabelle SET x = 1"), "Job22"));
+                _device.Do(() => Device.Get<IDatabaseService>().RunInContext(db => db.Execute("UPDATE KeineTabelle SET x = 1"), "ErrorReports"));
                 _device.Run("answer OK");
                 // The list overload leaves the caller's tags as they are, an array too.
                 var reporter = (RaygunExceptionReporterAdapter)Device.Get<IExceptionReporterAdapter>();
-                reporter.Log(new InvalidOperationException("Job22 list"), tags);
-                reporter.Log(new InvalidOperationException("Job22 list"), tags);
-                reporter.Log(new InvalidOperationException("Job22 array"), (IList<string>)new[] { "Job22 array" });
-            }, "report [Job22 array");
+                reporter.Log(new InvalidOperationException("list tag"), tags);
+                reporter.Log(new InvalidOperationException("list tag"), tags);
+                reporter.Log(new InvalidOperationException("array tag"), (IList<string>)new[] { "array tag" });
+            }, "report [array tag");
 
             Assert.Contains("I/Raygun: timing NetworkCall UserAuthService.Login:", log);
-            Assert.Contains("E/Raygun: report [IDatabaseService, Job22, nonfatal]", log);
+            Assert.Contains("E/Raygun: report [IDatabaseService, ErrorReports, nonfatal]", log);
             Assert.Contains("no such table: KeineTabelle", log);
-            Assert.Equal(new[] { "Job22 list" }, tags);
+            Assert.Equal(new[] { "list tag" }, tags);
             Assert.DoesNotContain("nonfatal, nonfatal", log);
-            Assert.Contains("E/Raygun: report [Job22 array, nonfatal]", log);
+            Assert.Contains("E/Raygun: report [array tag, nonfatal]", log);
         }
 
         /// <summary>What the app writes to the device log (stderr) during the steps, until the awaited text shows.</summary>

@@ -32,7 +32,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job05_MainMenuOpensItsPagesAndFirstLoginOnDomainLoadsMasterData()
+        public void MainMenuOpensItsPagesAndFirstLoginOnDomainLoadsMasterData()
         {
             _device.Do(() =>
             {
@@ -42,7 +42,7 @@ namespace LeistungApp.Tests
 
             Assert.Contains("== Rapporte ==", _device.LoginBehindLicence());
             Assert.NotNull(_device.Do(() => Device.Get<ISettingsAdapter>().LastMasterDataRefresh));
-            Assert.Equal(Sorted(Data("LEISTUNG_PROJEKTE").Select(p => (object)p["PRJID"])),
+            Assert.Equal(Sorted(Data("LEISTUNG_PROJEKTE").Select(p => p["PRJID"])),
                 Sorted(_device.Do(() => AppManager.MasterDataManager.GetMasterDataProjekte()).Select(p => p.PRJID)));
 
             Assert.Contains("== Abgegebene Rapporte ==", Menu("Abgegebene Rapporte"));
@@ -52,7 +52,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job06_RefreshMasterDataStoresListsAndSettingsKeepsFavourites()
+        public void RefreshMasterDataStoresListsAndSettingsKeepsFavourites()
         {
             _device.LoginBehindLicence();
             var manager = AppManager.MasterDataManager;
@@ -81,28 +81,28 @@ namespace LeistungApp.Tests
             Assert.Equal(7, _device.Do(() => settings.AllowReporingDaysBack));
             Assert.True(_device.Do(() => settings.IsTimeReporingAvailable));
             Assert.Equal(new DateTime(2024, 1, 1), _device.Do(() => settings.TimeReporingAvailableAfter));
-            Assert.Equal(Sorted(Data("LEISTUNG_PROJEKTE").Select(x => (object)x["PRJID"])), Sorted(_device.Do(() => manager.GetMasterDataProjekte()).Select(x => x.PRJID)));
-            Assert.Equal(Sorted(Data("LEISTUNG_VORGAENGE").Select(x => (object)x["NK_CODE"])), Sorted(_device.Do(() => manager.GetMasterDataVorgaenge()).Select(x => x.NK_CODE)));
-            Assert.Equal(Sorted(Data("LEISTUNG_LOHNARTEN").Select(x => (object)x["LSTA"])),
+            Assert.Equal(Sorted(Data("LEISTUNG_PROJEKTE").Select(x => x["PRJID"])), Sorted(_device.Do(() => manager.GetMasterDataProjekte()).Select(x => x.PRJID)));
+            Assert.Equal(Sorted(Data("LEISTUNG_VORGAENGE").Select(x => x["NK_CODE"])), Sorted(_device.Do(() => manager.GetMasterDataVorgaenge()).Select(x => x.NK_CODE)));
+            Assert.Equal(Sorted(Data("LEISTUNG_LOHNARTEN").Select(x => x["LSTA"])),
                 Sorted(_device.Do(() => manager.GetMasterDataLohnarten(false).Concat(manager.GetMasterDataLohnarten(true)).ToList()).Select(x => (object)x.LSTA)));
-            Assert.Equal(Sorted(Data("LEISTUNG_PERSONAL").Select(x => (object)x["INR"])), Sorted(_device.Do(() => manager.GetMasterDataPersonal()).Select(x => (object)x.INR)));
-            Assert.Equal(Sorted(Data("LEISTUNG_MATERIAL").Select(x => (object)x["TEXT"])), Sorted(_device.Do(() => manager.GetMasterDataMaterial()).Select(x => x.TEXT)));
+            Assert.Equal(Sorted(Data("LEISTUNG_PERSONAL").Select(x => x["INR"])), Sorted(_device.Do(() => manager.GetMasterDataPersonal()).Select(x => (object)x.INR)));
+            Assert.Equal(Sorted(Data("LEISTUNG_MATERIAL").Select(x => x["TEXT"])), Sorted(_device.Do(() => manager.GetMasterDataMaterial()).Select(x => x.TEXT)));
             Assert.Equal(favourites, Favourites());
 
             // A refresh whose insert fails (a trigger refuses it) keeps the stored activities and favourites.
             var database = Device.Get<IDatabaseService>();
-            _device.Do(() => database.RunInContext(db => db.Execute("CREATE TEMP TRIGGER Job06 BEFORE INSERT ON Vorgaenge BEGIN SELECT RAISE(ABORT, 'Job06'); END")));
+            _device.Do(() => database.RunInContext(db => db.Execute("CREATE TEMP TRIGGER RefuseActivities BEFORE INSERT ON Vorgaenge BEGIN SELECT RAISE(ABORT, 'RefuseActivities'); END")));
             try
             {
-                Assert.Contains("Datenbankfehler: Job06", _device.RunUntil("tap " + Device.Number(screen, "Stammdaten aktualisieren")));
+                Assert.Contains("Datenbankfehler: RefuseActivities", _device.RunUntil("tap " + Device.Number(screen, "Stammdaten aktualisieren")));
                 _device.Run("answer OK");
             }
             finally
             {
-                _device.Do(() => database.RunInContext(db => db.Execute("DROP TRIGGER temp.Job06")));
+                _device.Do(() => database.RunInContext(db => db.Execute("DROP TRIGGER temp.RefuseActivities")));
             }
 
-            Assert.Equal(Sorted(Data("LEISTUNG_VORGAENGE").Select(x => (object)x["NK_CODE"])), Sorted(_device.Do(() => manager.GetMasterDataVorgaenge()).Select(x => x.NK_CODE)));
+            Assert.Equal(Sorted(Data("LEISTUNG_VORGAENGE").Select(x => x["NK_CODE"])), Sorted(_device.Do(() => manager.GetMasterDataVorgaenge()).Select(x => x.NK_CODE)));
             Assert.Equal(favourites, Favourites());
         }
 
@@ -115,10 +115,10 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job08_ListAndSearchOpenAndSubmittedReports()
+        public void ListAndSearchOpenAndSubmittedReports()
         {
             _device.LoginBehindLicence();
-            var mark = "p2-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var mark = "mark-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var open = new Rapport { DATUM = DateTime.Now, AUFTR_NR = 24001, PRJDESCR = mark + " offen" };
             var submitted = new Rapport { DATUM = DateTime.Now, AUFTR_NR = 24002, PRJDESCR = mark + " abgegeben", ABGEGEBEN = true };
             _device.Do(() =>
@@ -154,7 +154,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job14_FavouriteFromActivityListIsStoredAndKeptAcrossRefresh()
+        public void FavouriteFromActivityListIsStoredAndKeptAcrossRefresh()
         {
             _device.LoginBehindLicence();
             bool Stored() => _device.Do(() => AppManager.MasterDataManager.GetMasterDataVorgaenge().Single(x => x.NK_CODE == "400").IsFavorit);

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace LeistungApp.Tests
 {
-    /// <summary>Creating a report and editing its four tabs (jobs 9 to 13), and the RapportManager rules they rest on.</summary>
+    /// <summary>Creating a report and editing its four tabs, and the RapportManager rules they rest on.</summary>
     [Collection("device")]
     public class RapportEditTests
     {
@@ -120,7 +120,7 @@ namespace LeistungApp.Tests
         });
 
         [Fact]
-        public void Job09_NewReportIsDatedNowAndFilledWithTheFavourites()
+        public void NewReportIsDatedNowAndFilledWithTheFavourites()
         {
             With(new[] { "V300", "P1002", "L200", "MArmierungseisen 10 mm" }, () =>
             {
@@ -148,7 +148,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job10_ProjectTabChoosesProjectAndDateAndEditsActivities()
+        public void ProjectTabChoosesProjectAndDateAndEditsActivities()
         {
             With(new[] { "P1001", "MZement CEM II 25 kg" }, () =>
             {
@@ -200,9 +200,9 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job11_StaffTabAddsEmployeesHoursTotalWageTypeAndDeletesAfterConfirming()
+        public void StaffTabAddsEmployeesHoursTotalWageTypeAndDeletesAfterConfirming()
         {
-            // Without time recording the employee's total is the sum of the hours typed (job 15 has the other case).
+            // Without time recording the employee's total is the sum of the hours typed (the time recording tests have the other case).
             With(new[] { "V100", "V200" }, () =>
             {
                 var id = NewReport();
@@ -259,7 +259,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job12_AbsencesTabAddsAbsenceWageTypesAndQuantitiesPerEmployee()
+        public void AbsencesTabAddsAbsenceWageTypesAndQuantitiesPerEmployee()
         {
             With(new[] { "P1001", "P1002" }, () =>
             {
@@ -282,7 +282,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job13_MaterialTabAddsQuantitiesPerActivityTotalsAndDeletes()
+        public void MaterialTabAddsQuantitiesPerActivityTotalsAndDeletes()
         {
             With(new[] { "V100", "V200" }, () =>
             {

@@ -10,7 +10,7 @@ namespace LeistungApp.Tests
         public StartTests(Device device) => _device = device;
 
         [Fact]
-        public void Job01_StartShowsLoginPage()
+        public void StartShowsLoginPage()
         {
             var screen = _device.StartScreen;
 

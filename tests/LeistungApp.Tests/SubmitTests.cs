@@ -7,6 +7,7 @@ using LeistungApp.Controllers.Database;
 using LeistungApp.Controllers.TimeRecording;
 using LeistungApp.Models;
 using LeistungApp.Models.TimeRecording;
+using LeistungApp.Views.MasterPage;
 using SQLite;
 using Xunit;
 
@@ -72,7 +73,7 @@ namespace LeistungApp.Tests
         static T Db<T>(Func<SQLiteConnection, T> read) => Device.Get<IDatabaseService>().RunInContext(read);
 
         [Fact]
-        public void Job17_DeleteReportAfterConfirmingDeletesItsTimeRecords()
+        public void DeleteReportAfterConfirmingDeletesItsTimeRecords()
         {
             TimeRecordingOn();
             var report = NewReport();
@@ -94,7 +95,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job18_SubmitSendsReportAndMovesItToSubmittedListReadOnly()
+        public void SubmitSendsReportAndMovesItToSubmittedListReadOnly()
         {
             var report = NewReport();
             var stdout = Console.Out;
@@ -121,7 +122,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job18_SubmitRefusedOnOverlapRunningRecordingOrOldDate()
+        public void SubmitRefusedOnOverlapRunningRecordingOrOldDate()
         {
             TimeRecordingOn();
             var report = NewReport(daysBack: 1);
@@ -145,7 +146,7 @@ namespace LeistungApp.Tests
                 _device.Run("answer OK");
 
                 _device.Do(() => times.DeleteAll(report));
-                _device.Do(() => times.StartRecording(report, AppManager.MasterDataManager.GetMasterDataLohnarten(1).First()));
+                _device.Do(() => times.StartRecording(report, AppManager.MasterDataManager.GetMasterDataLohnarten(RapportsNormalType.Arbeitsrapporte).First()));
                 Assert.Contains("solange eine Zeiterfassung läuft", Hold("Abgeben"));
                 _device.Run("answer OK");
 
@@ -161,7 +162,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job19_DailyOverviewSumsStaffRowsPerDateOptionallyWithoutSubmitted()
+        public void DailyOverviewSumsStaffRowsPerDateOptionallyWithoutSubmitted()
         {
             ReportWithHours(2, "3.5");
             var screen = Tap(Tap(_device.Screen(), "[tab] Spesen/Absenzen"), "[tool] Neu");
@@ -182,7 +183,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job20_DatabaseErrorsShowOneToastAtATimeOnlyInFront()
+        public void DatabaseErrorsShowOneToastAtATimeOnlyInFront()
         {
             _device.LoginBehindLicence();
             using var blocker = new SQLiteConnection(Device.Get<IAppStorageAdapter>().GetAppDataPath("LeistungApp.db3"));

@@ -58,7 +58,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job15_StartPauseStop_TotalFromRecordedTime()
+        public void StartPauseStop_TotalFromRecordedTime()
         {
             _device.LoginBehindLicence();
             var screen = NewReportWithEmployee("Weber Luca");
@@ -103,7 +103,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job16_EditEntries_OwnAndOtherReports()
+        public void EditEntries_OwnAndOtherReports()
         {
             _device.LoginBehindLicence();
             var other = _device.Do(() =>
@@ -155,7 +155,7 @@ namespace LeistungApp.Tests
         }
 
         [Fact]
-        public void Job16_DeleteAll_AfterConfirming()
+        public void DeleteAll_AfterConfirming()
         {
             _device.LoginBehindLicence();
             var screen = Tap(NewReportWithEmployee("Weber Luca"), "Weber Luca", 1);
